@@ -2,7 +2,6 @@ using EduUtils.Events;
 using EduUtils.GameUtil;
 using EduUtils.Interface;
 using EduUtils.Sound;
-using EduUtils.Tasks;
 using EduUtils.Visual;
 using UnityEngine;
 

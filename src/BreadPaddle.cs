@@ -2,6 +2,7 @@ using UnityEngine;
 using EduUtils.Events;
 using EduUtils.Visual;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using DG.Tweening;
 
 /// <summary>

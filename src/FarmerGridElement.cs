@@ -1,6 +1,7 @@
 using UnityEngine;
 using EduUtils.Visual;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 
 /// <summary>
 /// A class that represents a single element on a FarmerGrid

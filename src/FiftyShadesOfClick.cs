@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using DG.Tweening;
 using EduUtils;
 using EduUtils.Events;
-using EduUtils.Game;
 using EduUtils.GameUtil;
 using EduUtils.Interface;
 using EduUtils.Sound;
 using EduUtils.Visual;
-using TMPro;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

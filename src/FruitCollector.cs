@@ -1,14 +1,13 @@
 using EduUtils.Events;
 using EduUtils.Common;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using EduUtils.Interface;
-using EduUtils.Tasks;
 using EduUtils.Visual;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using EduUtils.Scores;
 using EduUtils.Sound;
 
 /// <summary>

@@ -358,6 +358,7 @@ public class GemFinder : MainGameScript
         for (int i = 0; i <= pLength; i++)
         {
             int breaker = 1000;
+            bool overBorder;
             do
             {
                 x = prevX;
@@ -365,7 +366,7 @@ public class GemFinder : MainGameScript
                 // Only up, down and right are drawn, never left, so x never decreases; this keeps
                 // the path from walking back across its own columns.
                 int pathChange = UnityEngine.Random.Range(0, 3);
-                bool overBorder = false;
+                overBorder = false;
                 
                 switch (pathChange)
                 {

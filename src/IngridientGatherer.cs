@@ -3,6 +3,7 @@ using UnityEngine;
 using DG.Tweening;
 using EduUtils.Events;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using EduUtils.Visual;
 using EduUtils.Sound;
 using EduUtils.Interface;

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using EduUtils.Common;
 using DG.Tweening;
 using EduUtils.Events;

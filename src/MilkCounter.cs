@@ -1,6 +1,7 @@
 using UnityEngine;
 using EduUtils.Events;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using EduUtils.Visual;
 using DG.Tweening;
 

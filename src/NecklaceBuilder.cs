@@ -6,7 +6,6 @@ using EduUtils.Sound;
 using EduUtils.Visual;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 
 /// <summary>
 /// The player picks a shape, then a colour, then clicks the matching hidden form; a wrong click

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using EduUtils.Native;
 using UnityEngine;
 
 /// <summary>

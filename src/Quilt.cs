@@ -4,7 +4,6 @@ using EduUtils.Events;
 using EduUtils.Visual;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 
 
 public class Quilt : MonoBehaviour

@@ -1,8 +1,6 @@
 using EduUtils.Events;
-using EduUtils.Game;
 using EduUtils.GameUtil;
 using EduUtils.Interface;
-using EduUtils.MenuHandling;
 using EduUtils.Sound;
 using EduUtils.Visual;
 using UnityEngine;

@@ -7,7 +7,6 @@ using EduUtils.GameUtil;
 using EduUtils.Visual;
 using EduUtils.Events;
 using EduUtils.Interface;
-using EduUtils.Scene;
 using EduUtils.Sound;
 
 public class RecepieGame : MainGameScript

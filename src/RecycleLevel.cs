@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using DG.Tweening;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using EduUtils.Interface;
 using EduUtils.Common;
 using EduUtils.Visual;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using EduUtils.Events;
-using EduUtils.Events.Interfaces;
 using EduUtils.GameUtil;
 using EduUtils.Interface;
 using EduUtils.Sound;

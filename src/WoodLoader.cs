@@ -4,6 +4,7 @@ using EduUtils.Events;
 using EduUtils.Visual;
 using DG.Tweening;
 using EduUtils.GameUtil;
+using RandomizerRules = EduUtils.GameUtil.RandomizerRules;
 using UnityEngine.Events;
 
 /// <summary>

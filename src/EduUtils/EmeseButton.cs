@@ -5,7 +5,6 @@ using EduUtils.Interface.Events;
 using EduUtils.Visual;
 using EduUtils.Interface;
 using EduUtils.Interface.InterfacePlayList;
-using EduUtils.Native;
 using EduUtils.Interface.Video;
 using EduUtils.Events;
 

@@ -5,7 +5,7 @@ using EduUtils.Events;
 /// <summary>
 /// Handles the play/pause events of path dragger on the active item
 /// </summary>
-public class LineDragerLevelManager : LongSceneLevelManager {
+public class LineDragerLongSceneLevelManager : LongSceneLevelManager {
     /// <summary>
     /// LineDragger of the current active item, null between cleanUpAction and the next
     /// createAction.
