@@ -1,6 +1,5 @@
 // Stand-in for the game engine's Component, Behaviour and MonoBehaviour (script base with timers and coroutines).
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,7 +7,7 @@ namespace UnityEngine
     {
         internal GameObject owner;
 
-        internal override bool IsDead => destroyed || (owner != null && owner.destroyed);
+        internal override bool IsDead => destroyed || (owner is not null && owner.destroyed);
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transformComponent;
@@ -45,7 +44,7 @@ namespace UnityEngine
                     return;
                 }
                 m_Enabled = value;
-                if (owner != null && owner.live && !destroyed)
+                if (owner is not null && owner.live && !destroyed)
                 {
                     if (value)
                     {

@@ -12,7 +12,7 @@ namespace UnityEngine
         internal static Object Clone(Object original, Vector3? position, Quaternion rotation)
         {
             GameObject src = original is GameObject g ? g : original is Component c ? c.owner : null;
-            if (src == null)
+            if (src is null)
             {
                 return original.ShallowCopy();
             }
@@ -42,7 +42,7 @@ namespace UnityEngine
             Register(g);
             map[src] = g;
             map[src.transformComponent] = g.transformComponent;
-            if (parent != null)
+            if (parent is not null)
             {
                 g.transformComponent.SetParentRaw(parent.transformComponent);
             }

@@ -90,7 +90,7 @@ namespace UnityEngine
         private static void Recompute(GameObject g, List<GameObject> woke)
         {
             Transform p = g.transformComponent.parentTransform;
-            bool now = !g.destroyed && g.active && (p == null ? !g.prefab : p.owner.live);
+            bool now = !g.destroyed && g.active && (p is null ? !g.prefab : p.owner.live);
             if (now != g.live)
             {
                 g.live = now;

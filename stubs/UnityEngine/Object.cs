@@ -124,7 +124,7 @@ namespace UnityEngine
 
         /// <summary>Active here and up the parent chain (scene or prefab alike).</summary>
         internal bool activeInHierarchy
-        => active && (transformComponent.parentTransform == null || transformComponent.parentTransform.gameObject.activeInHierarchy);
+        => active && (transformComponent.parentTransform is null || transformComponent.parentTransform.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {

@@ -26,7 +26,7 @@ namespace UnityEngine
         {
             get
             {
-                for (Transform t = transform; t != null; t = t.parentTransform)
+                for (Transform t = transform; t is not null; t = t.parentTransform)
                 {
                     Rigidbody2D rb = t.gameObject.GetComponent<Rigidbody2D>();
                     if (rb != null)

@@ -75,17 +75,17 @@ namespace UnityEngine
         }
 
         internal Affine WorldMatrix
-        => parentTransform == null ? LocalMatrix : parentTransform.WorldMatrix * LocalMatrix;
+        => parentTransform is null ? LocalMatrix : parentTransform.WorldMatrix * LocalMatrix;
 
         internal float WorldAngle
-        => m_LocalAngle + (parentTransform == null ? 0 : parentTransform.WorldAngle);
+        => m_LocalAngle + (parentTransform is null ? 0 : parentTransform.WorldAngle);
 
         /// <summary>Product of the local scales up the chain.</summary>
         internal Vector3 WorldScale
         {
             get
             {
-                Vector3 p = parentTransform == null ? Vector3.one : parentTransform.WorldScale;
+                Vector3 p = parentTransform is null ? Vector3.one : parentTransform.WorldScale;
                 return new Vector3(p.x * m_LocalScale.x, p.y * m_LocalScale.y, p.z * m_LocalScale.z);
             }
         }
@@ -103,8 +103,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parentTransform == null ? m_LocalPosition : parentTransform.WorldMatrix.Apply(m_LocalPosition);
-            set => m_LocalPosition = parentTransform == null ? value : parentTransform.WorldMatrix.Inverse(value);
+            get => parentTransform is null ? m_LocalPosition : parentTransform.WorldMatrix.Apply(m_LocalPosition);
+            set => m_LocalPosition = parentTransform is null ? value : parentTransform.WorldMatrix.Inverse(value);
         }
 
         public Quaternion rotation
@@ -128,7 +128,7 @@ namespace UnityEngine
 
         internal void SetWorldAngle(float degrees)
         {
-            m_LocalAngle = degrees - (parentTransform == null ? 0 : parentTransform.WorldAngle);
+            m_LocalAngle = degrees - (parentTransform is null ? 0 : parentTransform.WorldAngle);
         }
 
         /// <summary>Reparents keeping the world position, rotation and scale; the child becomes the last sibling.</summary>
