@@ -53,21 +53,11 @@ namespace EduUtils
                     raise(Pause, target);
                 }
 
-                //Handlers of destroyed objects (left from an earlier scene) are skipped.
                 void raise(CapitolDelegate handlers, GameObject target)
                 {
-                    if (handlers == null)
+                    if (handlers != null)
                     {
-                        return;
-                    }
-                    foreach (CapitolDelegate handler in handlers.GetInvocationList())
-                    {
-                        UnityEngine.Object owner = handler.Target as UnityEngine.Object;
-                        if (handler.Target is UnityEngine.Object && owner == null)
-                        {
-                            continue;
-                        }
-                        handler(this, target);
+                        handlers(this, target);
                     }
                 }
             }
