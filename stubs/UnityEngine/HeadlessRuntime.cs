@@ -246,7 +246,7 @@ namespace UnityEngine
                 if (m == null)
                 {
                     i.dead = true;
-                    Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
+                    Debug.LogError("Invoke: " + i.owner.GetType().Name + " has no method " + i.method);
                     continue;
                 }
                 Call(m, i.owner, null);
@@ -260,7 +260,7 @@ namespace UnityEngine
         {
             if (!Alive(owner))
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on inactive object " + owner.name);
                 return null;
             }
             var co = new Coroutine(owner, routine);
