@@ -427,6 +427,7 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
             }
 
             addAnimal(randomPoint, getGoodAnimalIndex());
+            existingPointsAnimals.Add(randomPoint);
         }
     }
 

@@ -165,8 +165,6 @@ public class MilkCounter : EduUtils.Interface.MainGameScript
                     }
                     else
                     {
-                        spawnEffect = Instantiate(goodEffectPrefab, target.number.transform.position, Quaternion.identity);
-
                         //Resetting all the buttons so they are all unpressed
                         foreach (GameObject o in numberButtons)
                         {

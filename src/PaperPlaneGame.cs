@@ -105,7 +105,7 @@ public class PaperPlaneGame : MainGameScript
                 {
                     setLiftArrowCount(getLiftArrowCount() - 1);
                     addJump();
-
+                    clickJump = true;
                 }
             }
 

@@ -144,6 +144,7 @@ public class GamesPart4Tests
         Build.Click(crate);
         Assert.True(crate.number.gameObject.activeSelf);
         Assert.Equal((uint)bottles - 1, crate.number.CurrentChildIndex);
+        Assert.All(Object.FindObjectsOfType<ParticleSystemCleaner>(), effect => Assert.Equal(crate.transform, effect.transform.parent));
         Assert.All(buttons, button => Assert.Equal(5.01f, Y(button)));
 
         Player.Run(10.3f);

@@ -68,11 +68,12 @@ public class GamesPart5Tests
         Until(() => icons[1].activeSelf);
         Assert.True(icons[0].activeSelf && lifts[0] == null && lifts[1] == null);
 
-        Until(() => plane.velocity.y < 0);
+        Until(() => plane.transform.position.y < game.planeMinY);
         Player.Press();
         Player.Step();
         Assert.True(plane.velocity.y > 0);
         Assert.True(icons[0].activeSelf && !icons[1].activeSelf);
+        Assert.Equal(3, Build.Shown(hud));
         Player.Release();
 
         Until(() => Build.Shown(hud) == 2);
