@@ -1,6 +1,7 @@
 using System.Linq;
 using DG.Tweening;
 using EduUtils;
+using EduUtils.Events;
 using EduUtils.GameUtil;
 using EduUtils.Visual;
 using Headless;
@@ -65,7 +66,26 @@ static class Build
         return hud.AddComponent<LifeHUD>();
     }
 
-    public static int Shown(LifeHUD hud) => Enumerable.Range(0, hud.transform.childCount).Count(i => hud.transform.GetChild(i).gameObject.activeSelf);
+    /// <summary>How many children of the object are shown (the lives of a LifeHUD).</summary>
+    public static int Shown(Component parent) => Enumerable.Range(0, parent.transform.childCount).Count(i => parent.transform.GetChild(i).gameObject.activeSelf);
+
+    /// <summary>A particle effect prefab that plays for the given seconds, then destroys itself.</summary>
+    public static ParticleSystemCleaner Effect(string name = "effect", float seconds = 1)
+    {
+        var effect = Player.NewPrefab(name);
+        effect.AddComponent<ParticleSystem>().duration = seconds;
+        return effect.AddComponent<ParticleSystemCleaner>();
+    }
+
+    /// <summary>Runs frames until done holds, for at most the given seconds of game time.</summary>
+    public static void Until(System.Func<bool> done, float seconds = 10)
+    {
+        for (int frame = 0; !done(); frame++)
+        {
+            Xunit.Assert.True(frame < seconds / Player.FrameTime, "timed out");
+            Player.Step();
+        }
+    }
 
     public static AudioClip Clip(string name, float seconds = 0.5f) => AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
 

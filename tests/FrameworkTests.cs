@@ -72,9 +72,7 @@ public class FrameworkTests
     public void ParticleSystemCleanerTellsOnceWhenDoneThenGoes()
     {
         Build.Scene();
-        var prefab = Player.NewPrefab("sparks");
-        prefab.AddComponent<ParticleSystem>().duration = 0.1f;
-        var cleaner = prefab.AddComponent<ParticleSystemCleaner>();
+        var cleaner = Build.Effect("sparks", 0.1f);
         var mover = Build.Go("mover");
         Build.Play();
         ParticleSystemCleaner sparks = null;

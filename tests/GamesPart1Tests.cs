@@ -140,9 +140,7 @@ public class GamesPart1Tests
         (game.goodFX, game.badFX, game.moveFX) = (Build.Clip("good"), Build.Clip("bad"), Build.Clip("move"));
         game.speechFX = new[] { Build.Clip("say1", 2), Build.Clip("say2", 2) };
         game.lifeHUD = Build.Lives(3);
-        var effect = Player.NewPrefab("effect");
-        effect.AddComponent<ParticleSystem>().duration = 2;
-        var cleaner = effect.AddComponent<EduUtils.Events.ParticleSystemCleaner>();
+        var cleaner = Build.Effect("effect", 2);
         game.levels = Enumerable.Range(0, 2).Select(i =>
         {
             var level = Build.Go("level" + i).AddComponent<BreadDeliveryLevel>();

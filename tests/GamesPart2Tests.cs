@@ -155,13 +155,6 @@ public class GamesPart2Tests
         }
     }
 
-    static ParticleSystemCleaner Effect(string name)
-    {
-        var effect = Player.NewPrefab(name);
-        effect.AddComponent<ParticleSystem>().duration = 0.5f;
-        return effect.AddComponent<ParticleSystemCleaner>();
-    }
-
     static CocoaFruit[] Fruits()
     {
         var fruits = Object.FindObjectsOfType<CocoaFruit>();
@@ -177,7 +170,7 @@ public class GamesPart2Tests
         (game.goodFX, game.badFX, game.eatenByBirdFX) = (Build.Clip("good"), Build.Clip("bad"), Build.Clip("eaten"));
         var lives = game.lifeHUD = Build.Lives(3);
         (game.fruitsToCollect, game.progressBar) = (2, Build.Go("bar", null, 10, -20.68f).transform);
-        game.birdTakeEffectPrefab = game.userTakeGoodEffectPrefab = game.userTakeBadEffectPrefab = Effect("effect");
+        game.birdTakeEffectPrefab = game.userTakeGoodEffectPrefab = game.userTakeBadEffectPrefab = Build.Effect("effect", 0.5f);
         var bird = Player.NewPrefab("bird");
         bird.transform.position = new Vector3(game.birdOriginalX, 0, 0);
         bird.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -259,7 +252,7 @@ public class GamesPart2Tests
 
         var shooter = Build.Go("shooter").AddComponent<GemShooter>();
         (shooter.mainScript, shooter.gemsToCollect, shooter.fullGenTillRow, shooter.genTillRow) = (manager, 3, 1, 1);
-        shooter.effects = new[] { Effect("pop"), Effect("pop") };
+        shooter.effects = new[] { Build.Effect("pop", 0.5f), Build.Effect("pop", 0.5f) };
         shooter.progressBar = Build.Go("bar", shooter.gameObject, 20, -10.27f).transform;
         shooter.grid = shooter.gameObject.AddComponent<GridRep>();
         shooter.grid.grid = Enumerable.Range(0, 2).Select(r => new MultiDimensionalGameObjectArray(3)

@@ -21,8 +21,6 @@ public class GamesPart3Tests
         return prefab;
     }
 
-    static ParticleSystemCleaner Effect() => Player.NewPrefab("effect").AddComponent<ParticleSystemCleaner>();
-
     static IEnumerable<GameObject> Holding(GridRep grid, string name) => grid.Where(c => c.transform.childCount > 0 && c.transform.GetChild(0).name.StartsWith(name));
 
     static GameObject Child(GameObject cell) => cell.transform.GetChild(0).gameObject;
@@ -79,7 +77,7 @@ public class GamesPart3Tests
         game.obstaclePrefab = Prefab("obstacle", 3);
         game.bombPrefab = Prefab("bomb");
         game.holePrefab = Prefab("hole");
-        game.boomEffectPrefab = game.goodEffectPrefab = Effect();
+        game.boomEffectPrefab = game.goodEffectPrefab = Build.Effect("effect", 0);
         game.toAsk = 2;
         Build.Play();
 
@@ -183,7 +181,7 @@ public class GamesPart3Tests
         dragger.character.AddComponent<Rigidbody2D>().isKinematic = true;
         dragger.coins = new[] { Build.Button("coin", level, 5, 3) };
         dragger.obstacles = manager ? new[] { Build.Button("rock", level, 7, obstacleY) } : null;
-        dragger.goodEffectprefab = dragger.badEffectprefab = Effect();
+        dragger.goodEffectprefab = dragger.badEffectprefab = Build.Effect("effect", 0);
         dragger.mainScript = manager;
         return dragger;
     }
@@ -302,7 +300,7 @@ public class GamesPart3Tests
         game.cardToShowBack = Build.Go("back");
         game.cardToShowBack.SetActive(false);
         game.relistenButton = Build.Button("relisten", null, -10);
-        game.goodEffectPrefab = game.badEffectPrefab = Effect();
+        game.goodEffectPrefab = game.badEffectPrefab = Build.Effect("effect", 0);
         var rows = new GameObject[2];
         game.levels = Enumerable.Range(0, 2).Select(level =>
         {

@@ -16,13 +16,6 @@ public class GamesPart4Tests
         return go.AddComponent<ObjectSequence>();
     }
 
-    static ParticleSystemCleaner Effect()
-    {
-        var effect = Player.NewPrefab("effect");
-        effect.AddComponent<ParticleSystem>();
-        return effect.AddComponent<ParticleSystemCleaner>();
-    }
-
     static float Y(GameObject go) => go.transform.position.y;
 
     static MilkCollector Collector(params int[] milkPerLevel)
@@ -117,7 +110,7 @@ public class GamesPart4Tests
         var game = Build.Go("game").AddComponent<MilkCounter>();
         game.lifeHUD = Build.Lives(3);
         (game.goodFX, game.badFX, game.clickFX) = (Build.Clip("good"), Build.Clip("bad"), Build.Clip("click"));
-        game.goodEffectPrefab = game.badEffectPrefab = Effect();
+        game.goodEffectPrefab = game.badEffectPrefab = Build.Effect();
         var cratePrefab = Player.NewPrefab("crate");
         cratePrefab.AddComponent<BoxCollider2D>();
         game.cratePrefab = cratePrefab.AddComponent<MilkCrate>();
@@ -165,7 +158,7 @@ public class GamesPart4Tests
         Build.Scene();
         var game = Build.Go("game").AddComponent<MilkTransporter>();
         (game.jumpFX, game.badFX, game.goodFX) = (Build.Clip("jump"), Build.Clip("bad"), Build.Clip("good"));
-        game.goodEffectPrefab = Effect();
+        game.goodEffectPrefab = Build.Effect();
         var car = game.car = Build.Button("car");
         car.AddComponent<Rigidbody2D>().isKinematic = true;
         game.carAnimator = car.AddComponent<Animator>();
@@ -221,7 +214,7 @@ public class GamesPart4Tests
         game.lifeHUD = Build.Lives(3);
         (game.goodFX, game.badFX, game.clickFX) = (Build.Clip("good"), Build.Clip("bad"), Build.Clip("click"));
         game.toAsk = 2;
-        game.goodEffectPrefab = Effect();
+        game.goodEffectPrefab = Build.Effect();
         string[] shapes = { "circle", "square" };
         game.selectShapes = shapes.Select((shape, i) => Build.Button(shape, null, i * 2, 6)).ToArray();
         foreach (var shape in game.selectShapes)

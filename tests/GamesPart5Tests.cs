@@ -15,15 +15,6 @@ public class GamesPart5Tests
             field.SetValue(game, Build.Clip(field.Name));
     }
 
-    static void Until(Func<bool> done, float seconds = 10)
-    {
-        for (int frame = 0; !done(); frame++)
-        {
-            Assert.True(frame < seconds / Player.FrameTime, "timed out");
-            Player.Step();
-        }
-    }
-
     static GameObject Trigger(string name, GameObject parent, float x, float y, float height = 1)
     {
         var go = Build.Go(name, parent, x, y);
@@ -33,7 +24,6 @@ public class GamesPart5Tests
         return go;
     }
 
-    static int ShownChildren(GameObject go) => Enumerable.Range(0, go.transform.childCount).Count(i => go.transform.GetChild(i).gameObject.activeSelf);
 
     [Fact]
     public void PaperPlaneLaunchesAlongArrowAtSpeed11CollectsAndSpendsLiftsLosesLifeBelowMinYAndWinsAtEndX()
@@ -43,7 +33,7 @@ public class GamesPart5Tests
         Clips(game);
         var hud = game.lifeHUD = Build.Lives(3);
         game.progressBar = Build.Go("bar").transform;
-        game.badEffectPrefab = Player.NewPrefab("bad").AddComponent<ParticleSystemCleaner>();
+        game.badEffectPrefab = Build.Effect("bad", 0);
         var planeObject = Build.Button("plane");
         var plane = game.plane = planeObject.AddComponent<Rigidbody2D>();
         plane.isKinematic = true;
@@ -65,10 +55,10 @@ public class GamesPart5Tests
         Player.Step();
         Assert.Equal(11, plane.velocity.x);
 
-        Until(() => icons[1].activeSelf);
+        Build.Until(() => icons[1].activeSelf);
         Assert.True(icons[0].activeSelf && lifts[0] == null && lifts[1] == null);
 
-        Until(() => plane.transform.position.y < game.planeMinY);
+        Build.Until(() => plane.transform.position.y < game.planeMinY);
         Player.Press();
         Player.Step();
         Assert.True(plane.velocity.y > 0);
@@ -76,11 +66,11 @@ public class GamesPart5Tests
         Assert.Equal(3, Build.Shown(hud));
         Player.Release();
 
-        Until(() => Build.Shown(hud) == 2);
+        Build.Until(() => Build.Shown(hud) == 2);
         Assert.True(plane.transform.position.y < game.planeMinY && plane.velocity.y > 0);
         Assert.Null(MainGameInfo.outcome);
 
-        Until(() => MainGameInfo.outcome != null);
+        Build.Until(() => MainGameInfo.outcome != null);
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
         Assert.InRange(planeObject.transform.position.x, game.endX, game.endX + 0.3f);
         Assert.Equal(2, Build.Shown(hud));
@@ -96,9 +86,7 @@ public class GamesPart5Tests
         var wood = manager.level1 = Build.Go("level1").AddComponent<QualefenWood>();
         wood.mainScript = manager;
         wood.effectTarget = wood.transform;
-        var effect = Player.NewPrefab("effect");
-        effect.AddComponent<ParticleSystem>();
-        wood.badEffectPrefab = effect.AddComponent<ParticleSystemCleaner>();
+        wood.badEffectPrefab = Build.Effect();
         var player = wood.qualefen = Build.Button("player", wood.gameObject).AddComponent<QualefenYChanger>();
         player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
         player.yPositions = new float[] { 2, 0, -2 };
@@ -140,27 +128,27 @@ public class GamesPart5Tests
 
         Player.Key(KeyCode.UpArrow);
         Assert.Equal(2, player.transform.position.y);
-        Until(() => scores[0].CurrentChildIndex == 1);
+        Build.Until(() => scores[0].CurrentChildIndex == 1);
         Player.Key(KeyCode.S);
         Assert.Equal(0, player.transform.position.y);
-        Until(() => Build.Shown(hud) == 3);
+        Build.Until(() => Build.Shown(hud) == 3);
         float mapX = map.transform.position.x;
         Player.Run(0.5f);
         Assert.Equal(mapX, map.transform.position.x);
-        Until(() => map.transform.position.x < mapX, 0.6f);
+        Build.Until(() => map.transform.position.x < mapX, 0.6f);
         Assert.Equal(0u, scores[1].CurrentChildIndex);
 
-        Until(() => loader.gameObject.activeSelf);
+        Build.Until(() => loader.gameObject.activeSelf);
         Assert.False(wood.gameObject.activeSelf);
         ObjectSequence Arrived() => UnityEngine.Object.FindObjectsOfType<ObjectSequence>().FirstOrDefault(s => s.name == "log(Clone)" && s.transform.position == logTarget.position);
         for (int sorted = 0; sorted < 20; sorted++)
         {
-            Until(() => Arrived() != null);
+            Build.Until(() => Arrived() != null);
             if (sorted == 1)
             {
-                Until(() => Arrived() == null);
+                Build.Until(() => Arrived() == null);
                 Assert.Equal(1, Build.Shown(hud));
-                Until(() => Arrived() != null);
+                Build.Until(() => Arrived() != null);
             }
             int kind = (int)Arrived().CurrentChildIndex;
             if (sorted == 0)
@@ -170,10 +158,10 @@ public class GamesPart5Tests
                 Assert.NotNull(Arrived());
             }
             Build.Click(sorted % 2 == 0 ? loader.trucks[kind] : loader.signs[kind]);
-            Assert.Equal(sorted + 1, loader.trucks.Sum(ShownChildren));
+            Assert.Equal(sorted + 1, loader.trucks.Sum(truck => Build.Shown(truck.transform)));
         }
         Assert.Null(MainGameInfo.outcome);
-        Until(() => MainGameInfo.outcome != null);
+        Build.Until(() => MainGameInfo.outcome != null);
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
         Player.Run(1.2f);
         Assert.All(loader.trucks, truck => Assert.False(truck.activeSelf));
@@ -275,7 +263,7 @@ public class GamesPart5Tests
         Assert.Equal(game.items[3].transform.position, game.itemSelector.position);
         for (int round = 0; round < 2; round++)
         {
-            Until(() => game.canClick);
+            Build.Until(() => game.canClick);
             var recipe = game.recepies.Single(t => t.gameObject.activeSelf);
             int[] order = orders[Array.IndexOf(game.recepies, recipe)];
             Assert.False(game.doorOpened.activeSelf);
@@ -294,7 +282,7 @@ public class GamesPart5Tests
                 Assert.Equal(fly.position, Showing(order[k]).transform.position);
                 if (k < 5)
                     Assert.Equal(recipe.GetChild(k + 1).position, GameObject.Find("circle(Clone)").transform.position);
-                Until(() => game.canClick || k == 5);
+                Build.Until(() => game.canClick || k == 5);
             }
             Player.Run(0.6f);
             Assert.True(game.doorOpened.activeSelf);
@@ -303,7 +291,7 @@ public class GamesPart5Tests
             Assert.Equal((uint)Array.IndexOf(game.recepies, recipe), shownBowl.CurrentChildIndex);
         }
         Assert.Null(MainGameInfo.outcome);
-        Until(() => MainGameInfo.outcome != null);
+        Build.Until(() => MainGameInfo.outcome != null);
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
         Assert.Equal(1, Build.Shown(hud));
     }

@@ -32,19 +32,6 @@ public class GamesPart6Tests
             go.AddComponent<Rigidbody2D>().isKinematic = true;
     }
 
-    static ParticleSystemCleaner EffectPrefab()
-    {
-        var effect = Build.Go("effect", Player.NewPrefab("prefabs"));
-        effect.AddComponent<ParticleSystem>();
-        return effect.AddComponent<ParticleSystemCleaner>();
-    }
-
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 5000 && !done(); i++)
-            Player.Step();
-    }
-
     static RecycleLevelManager RecycleScene()
     {
         Build.Scene();
@@ -90,7 +77,7 @@ public class GamesPart6Tests
     static void Throw(RecycleLevel level, int lane, bool good)
     {
         Vector3 door = level.doorColliders[lane].transform.position;
-        Until(() => Items(level).Any(s => s.transform.position.y == door.y && Math.Abs(s.transform.position.x - door.x) < 0.4f && s.CurrentChildIndex <= 4 == good));
+        Build.Until(() => Items(level).Any(s => s.transform.position.y == door.y && Math.Abs(s.transform.position.x - door.x) < 0.4f && s.CurrentChildIndex <= 4 == good), 100);
         Build.Click(level.levers[lane]);
     }
 
@@ -164,7 +151,7 @@ public class GamesPart6Tests
                 child.AddComponent<CircleCollider2D>();
             return cheese.gameObject;
         });
-        game.dissapearEffectPrefab = game.appearEffectPrefab = game.goodEffectPrefab = EffectPrefab();
+        game.dissapearEffectPrefab = game.appearEffectPrefab = game.goodEffectPrefab = Build.Effect();
         return game;
     }
 
@@ -252,7 +239,7 @@ public class GamesPart6Tests
         });
         counter.leftCircle = circles[0];
         counter.rightCircle = circles[1];
-        counter.effectPrefab = EffectPrefab().gameObject;
+        counter.effectPrefab = Build.Effect().gameObject;
         return game;
     }
 
@@ -339,7 +326,7 @@ public class GamesPart6Tests
         game.sheepIntervalMinimum = 2;
         game.sheepRunToCenterSpeed = 1;
         game.cloudSpeed = 1;
-        game.takeEffectPrefab = EffectPrefab();
+        game.takeEffectPrefab = Build.Effect();
         return game;
     }
 
