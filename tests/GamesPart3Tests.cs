@@ -216,6 +216,7 @@ public class GamesPart3Tests
         Build.Play();
         Player.Step();
 
+        Build.Click(game.restart);
         var level = Object.FindObjectOfType<LineDragger>();
         Drag(level);
         Build.Click(game.start);
@@ -230,7 +231,10 @@ public class GamesPart3Tests
         Player.Run(3);
         Assert.NotEqual(at, level.character.transform.position);
         Assert.False(level.coins[0].activeSelf);
-        Player.Run(4.5f);
+        Player.Run(3.5f);
+        Build.Click(game.pause);
+        Assert.True(game.start.activeSelf);
+        Player.Run(1);
         Assert.False(level);
 
         level = Object.FindObjectOfType<LineDragger>();
@@ -261,6 +265,7 @@ public class GamesPart3Tests
         Build.Play();
         var capitol = CapitolEventSystem.getInstance();
         manager.createAction(items[0]);
+        capitol.dispatchPauseEvent(items[0]);
         capitol.dispatchRunEvent(items[0]);
         Player.Run(9);
         Assert.Equal(new Vector3(10, 0, 0), levels[0].character.transform.position);

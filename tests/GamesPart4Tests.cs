@@ -253,6 +253,11 @@ public class GamesPart4Tests
         var colours = Object.FindObjectsOfType<ObjectSequence>().Where(form => form.name == "circleColours(Clone)");
         Assert.Equal(new uint[] { 0, 1, 2, 3, 4 }, colours.Select(form => form.CurrentChildIndex));
         Assert.Equal(game.coloredFormSpawnPoints.Select(point => point.position), colours.Select(form => form.transform.position));
+        Build.Click(game.selectShapes[0]);
+        Assert.False(game.selectShapes[0].GetComponent<SelectableGameObject>().selected);
+        Assert.DoesNotContain(Object.FindObjectsOfType<ObjectSequence>(), form => form.name == "circleColours(Clone)");
+        Build.Click(game.selectShapes[0]);
+        colours = Object.FindObjectsOfType<ObjectSequence>().Where(form => form.name == "circleColours(Clone)");
         Build.Click(game.coloredFormSpawnPoints[circle.CurrentChildIndex].gameObject);
         Assert.Equal(0.4f, colours.ElementAt((int)circle.CurrentChildIndex).CurrentChild.GetComponent<SpriteRenderer>().color.a);
         Build.Click(Hidden(1));

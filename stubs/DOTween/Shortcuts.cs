@@ -173,16 +173,23 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>Pauses the tween; on a null tween does nothing.</summary>
         public static T Pause<T>(this T t) where T : Tween
         {
-            t.playing = false;
+            if (t != null)
+            {
+                t.playing = false;
+            }
             return t;
         }
 
-        /// <summary>Resumes a paused tween from where it stopped.</summary>
+        /// <summary>Resumes a paused tween from where it stopped; on a null tween does nothing.</summary>
         public static T Play<T>(this T t) where T : Tween
         {
-            t.playing = true;
+            if (t != null)
+            {
+                t.playing = true;
+            }
             return t;
         }
 

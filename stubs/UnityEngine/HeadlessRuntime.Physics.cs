@@ -11,15 +11,37 @@ namespace UnityEngine
             return a.id < b.id ? (a, b) : (b, a);
         }
 
+        // Passed to Destroy, or lying under an object that is: out of physics until the end-of-frame destroy.
+        private static bool Doomed(Component c)
+        {
+            if (toDestroy.Contains(c))
+            {
+                return true;
+            }
+            for (Transform t = c.transform; t is not null; t = t.parentTransform)
+            {
+                if (toDestroy.Contains(t.owner))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static bool InPhysics(Component c)
+        {
+            return Alive(c) && !Doomed(c);
+        }
+
         private static void PhysicsStep()
         {
             float dt = Time.fixedDeltaTime;
-            List<Collider2D> cols = components.OfType<Collider2D>().Where(c => Alive(c) && c.enabled).ToList();
+            List<Collider2D> cols = components.OfType<Collider2D>().Where(c => InPhysics(c) && c.enabled).ToList();
             var bodyOf = cols.ToDictionary(c => c, c => c.attachedBody);
             var blocked = new HashSet<(Collider2D, Collider2D)>();
             foreach (Rigidbody2D rb in components.OfType<Rigidbody2D>().ToArray())
             {
-                if (!Alive(rb))
+                if (!InPhysics(rb))
                 {
                     continue;
                 }
@@ -108,7 +130,7 @@ namespace UnityEngine
             contacts = touching;
             foreach (var (a, b) in enters)
             {
-                if (!Alive(a) || !Alive(b) || !a.enabled || !b.enabled)
+                if (!InPhysics(a) || !InPhysics(b) || !a.enabled || !b.enabled)
                 {
                     continue;
                 }

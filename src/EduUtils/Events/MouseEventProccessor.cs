@@ -88,7 +88,7 @@ namespace EduUtils
             }
 
             //The object of the enabled collider under the pointer that is nearest to the camera
-            //(smallest z); of equals the newest.
+            //(smallest z); of equal z the one drawn on top (higher sortingOrder); then the newest.
             GameObject objectUnderPointer()
             {
                 Vector3 point = EDUCam.Instance.attachedCamera.ScreenToWorldPoint(EDUCam.Instance.mousePosition);
@@ -105,12 +105,19 @@ namespace EduUtils
                     {
                         continue;
                     }
-                    if (best == null || c.transform.position.z <= best.transform.position.z)
+                    if (best == null || c.transform.position.z < best.transform.position.z
+                        || (c.transform.position.z == best.transform.position.z && sortingOrder(c) >= sortingOrder(best)))
                     {
                         best = c;
                     }
                 }
                 return best == null ? null : best.gameObject;
+            }
+
+            static int sortingOrder(Collider2D c)
+            {
+                SpriteRenderer r = c.GetComponent<SpriteRenderer>();
+                return r == null ? 0 : r.sortingOrder;
             }
 
             //Handlers may destroy objects or add components, so the receivers are listed first.
