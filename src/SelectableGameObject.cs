@@ -27,7 +27,6 @@ public class SelectableGameObject : MonoBehaviour {
 	private bool canUpdate = true;
 	private bool shouldShowWarning = true;
 
-	[SerializeField][HideInInspector] 
 	private void Awake(){
 		//if we have a target specified, and is a object with Sequence, use it.
 		//if not, use the root object

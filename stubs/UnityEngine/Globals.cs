@@ -100,10 +100,12 @@ namespace UnityEngine
         }
     }
 
+    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute
     {
     }
 
+    [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute
     {
     }
