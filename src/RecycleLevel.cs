@@ -63,8 +63,8 @@ public class RecycleLevel : MainGameScript
     void Start()
     {
         procRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(1, 100, false);
-        goodRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(0, 4, false);
-        badRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(5, 14, false);
+        goodRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(0, lastGoodItemIndex, false);
+        badRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(lastGoodItemIndex + 1, 14, false);
 
         lastHitDoor = new ObjectSequence[levers.Length];
         collected = new int[levers.Length];
@@ -141,7 +141,7 @@ public class RecycleLevel : MainGameScript
         Transform target = this.targetPoints[index];
 
         // procRandom yields 1..100, so itemProc is roughly the percent chance of drawing a good
-        // item; at 20, about one item in five comes from the 0..4 range.
+        // item; at 20, about one item in five comes from the 0..lastGoodItemIndex range.
         Randomizer rnd = procRandom.getRandom(false) < itemProc ? goodRandom : badRandom;
 
         ObjectSequence item = Instantiate<ObjectSequence>(this.itemPrefab, spawn.transform.position, Quaternion.identity);
@@ -270,6 +270,8 @@ public class RecycleLevel : MainGameScript
     private void recycleDone(ObjectSequence item, int leverIndex)
     {
         lastHitDoor[leverIndex] = null;
+        // Its move tween was killed, so itemDone never runs for a thrown item.
+        Destroy(item.gameObject);
 
         if (item.CurrentChildIndex <= lastGoodItemIndex)
         {

@@ -292,6 +292,8 @@ public class RollingCheese : MainGameScript {
                 while (mainCollider.bounds.Intersects(otherCollider.bounds))
                 {
                     currentCheese[i].transform.position = new Vector3(currentCheese[i].transform.position.x + 0.01f, currentCheese[i].transform.position.y, currentCheese[i].transform.position.z);
+                    // Collider bounds follow a moved transform only after a physics sync.
+                    Physics2D.SyncTransforms();
                 }
             }
             // Every piece calls cheeseMoveDone when it arrives, and the first call kills all

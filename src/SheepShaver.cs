@@ -159,8 +159,8 @@ public class SheepShaver : MainGameScript
         Destroy(sheepNormal);
         StartCoroutine(ShaverSound());
 
-        // The bound is redrawn on each pass, so the number of blobs is not one fixed draw.
-        for (int i = 0; i < blobCountRandom.getRandom(false); i++)
+        // The number of blobs is drawn once for this sheep.
+        for (int i = 0, blobCount = blobCountRandom.getRandom(false); i < blobCount; i++)
         {
             // Reset brings back only free targets; if every target still holds wool the loop
             // stops.

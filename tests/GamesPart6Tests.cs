@@ -131,6 +131,19 @@ public class GamesPart6Tests
         Assert.Null(MainGameInfo.outcome);
         Player.Run(0.2f);
         Assert.Equal(Bad, MainGameInfo.outcome);
+
+        game = RecycleScene();
+        level = game.levels[0];
+        level.lastGoodItemIndex = 1;
+        level.itemProc = 100;
+        Build.Play();
+        for (int thrown = 0; thrown < 2; thrown++)
+        {
+            Throw(level, 0, true);
+            Assert.False(level.cats[0].activeSelf);
+            Player.Run(1.1f);
+        }
+        Assert.Equal(1f, level.bars[0].localScale.x);
     }
 
     static RollingCheese CheeseScene()

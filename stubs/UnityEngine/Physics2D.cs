@@ -140,4 +140,13 @@ namespace UnityEngine
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
+
+    /// <summary>The physics calls the scripts make.</summary>
+    public static class Physics2D
+    {
+        /// <summary>Brings colliders up to date with moved transforms; nothing to do here, as bounds are live.</summary>
+        public static void SyncTransforms()
+        {
+        }
+    }
 }
