@@ -106,7 +106,7 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
     private void putQ()
     {
         int a = -1;
-        if(procRandom.getRandom() < goodAnimalProcPerDifficulty[difficulty])
+        if(procRandom.getRandom() <= goodAnimalProcPerDifficulty[difficulty])
         {
             a = getGoodAnimalIndex();
         }
@@ -234,17 +234,18 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
                                 die((int)EduUtils.MainGameInfo.OutcomeType.BAD);
                             }
                             else
+                            {
                                 UnityEngine.Debug.Log("no good group yet!");
+                                putQ();
+                            }
                         }
                         else
                         {
                             UnityEngine.Debug.Log("Good group found!");
+                            // Input stays closed until the merge has finished and queued the next face.
+                            canClick = false;
                             StartCoroutine(doGoodMatch(goodMatches));
                         }
-
-                        // Called before the merge coroutine has finished, so the next face is
-                        // queued while the animation plays.
-                        putQ();
                     }
                     else
                     {
@@ -312,8 +313,9 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
 
         float newProgressYVal = progressBar.position.y + proggresbarIncreaseAmmount;
 
-        // Clamps the bar at 0, the full height, so the last bottle can't overshoot it.
-        if (newProgressYVal > 0)
+        // Clamps the bar at 0, the full height, so the last bottle can't overshoot it, nor fall
+        // short of it by rounding.
+        if (newProgressYVal > -proggresbarIncreaseAmmount / 2)
             newProgressYVal = 0;
 
         progressBar.position = new Vector3(progressBar.position.x, newProgressYVal, 0);
@@ -346,6 +348,8 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
                 die((int)EduUtils.MainGameInfo.OutcomeType.GOOD);
             }
         }
+        else
+            putQ();
     }
 
     /// <summary>

@@ -84,7 +84,8 @@ public class MilkTransporter : EduUtils.Interface.MainGameScript
     {
         DOTween.PlayAll();
         carAnimator.Play("cistern", 0);
-        canClick = true;
+        // A jump cut short by the hit opens clicks again when its descent has landed.
+        canClick = !DOTween.IsTweening(car.transform);
     }
 
     private void PutQ()

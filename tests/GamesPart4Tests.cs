@@ -91,6 +91,7 @@ public class GamesPart4Tests
         foreach (var cell in EmptyCells(game))
             Place(game, cell);
         Assert.Equal(MainGameInfo.OutcomeType.BAD, MainGameInfo.outcome);
+        Assert.False(game.canClick);
         Assert.True(game.badAnimal.gameObject.activeSelf);
 
         game = Collector(1);
@@ -99,6 +100,17 @@ public class GamesPart4Tests
         Assert.Null(MainGameInfo.outcome);
         Player.Run(1.5f);
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
+
+        // A click during a merge places nothing; the merge leaves its bottle and reopens input.
+        game = Collector(2);
+        Object.DestroyImmediate(game.grid.Single(cell => cell.transform.childCount > 0).transform.GetChild(0).gameObject);
+        var cells = game.grid.ToArray();
+        foreach (var cell in cells)
+            Place(game, cell);
+        Player.Run(2);
+        Assert.Equal(-5, game.progressBar.position.y);
+        Assert.Equal(new[] { 0, 0, 1, 0 }, cells.Select(cell => cell.transform.childCount));
+        Assert.True(game.canClick);
     }
 
     static int FullBottlesShown(MilkCrate crate) => crate.milkBottles.Count(bottle => bottle.transform.GetChild(2).gameObject.activeSelf);
@@ -197,6 +209,32 @@ public class GamesPart4Tests
         Player.Run(3);
         Assert.Equal(game.mapEndXCoord, car.transform.position.x);
         Assert.Equal(outcome, MainGameInfo.outcome);
+
+        // A hit in the rise: a click after the pause waits for the jump's own descent to land.
+        Build.Scene();
+        game = Build.Go("game").AddComponent<MilkTransporter>();
+        (game.jumpFX, game.badFX, game.goodFX) = (Build.Clip("jump"), Build.Clip("bad"), Build.Clip("good"));
+        car = game.car = Build.Button("car");
+        car.AddComponent<Rigidbody2D>().isKinematic = true;
+        game.carAnimator = car.AddComponent<Animator>();
+        game.greenBar = Build.Go("bar");
+        map = Build.Go("map");
+        game.obstacles = new[] { Build.Button("obstacle", map, 2.2f) };
+        game.obstacles[0].GetComponent<BoxCollider2D>().isTrigger = true;
+        road = map.AddComponent<SceneTween>();
+        (road.moveTo, road.time) = (new Vector3(-16, 0, 0), 4);
+        Build.Play();
+        Player.Click(0, -5);
+        Player.Run(0.4f);
+        Assert.Equal("hit", game.carAnimator.playedState);
+        Player.Run(2);
+        Assert.Equal("cistern", game.carAnimator.playedState);
+        Player.Click(0, -5);
+        Player.Run(1.8f);
+        Assert.Equal(0, Y(car));
+        Player.Click(0, -5);
+        Player.Run(0.5f);
+        Assert.True(Y(car) > 0.5f);
     }
 
     static void Solve(NecklaceBuilder game, GameObject hidden)
