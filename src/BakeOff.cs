@@ -39,6 +39,11 @@ public class BakeOff : MainGameScript
     /// </summary>
     private List<GameObject> occupiedPlaces = new List<GameObject>();
 
+    /// <summary>
+    /// Box slots a loaf is flying to; they stay inactive until it lands but are no longer empty.
+    /// </summary>
+    private List<GameObject> takenSpots = new List<GameObject>();
+
     private BreadPaddle currentSelected;
 
     // Use this for initialization
@@ -117,6 +122,7 @@ public class BakeOff : MainGameScript
         DOTween.Kill(currentSelected.bakeTween.target);
         // Copied because currentSelected is cleared before the fly tween completes.
         BreadPaddle selected = currentSelected;
+        takenSpots.Add(targetBread);
         selected.bread.transform.DOMove(targetBread.transform.position, .5f);
         selected.bread.transform.DOScale(targetBread.transform.localScale, .5f).OnComplete(() =>
         {
@@ -164,7 +170,8 @@ public class BakeOff : MainGameScript
 
     private void breadClick(BreadPaddle target, MouseEventType type)
     {
-        if (canClick && type == MouseEventType.DOWN)
+        // A paddle whose restart button shows has already sent its loaf away.
+        if (canClick && type == MouseEventType.DOWN && !target.restartButton.activeSelf)
         {
             foreach (BreadPaddle p in paddels)
             {
@@ -181,12 +188,12 @@ public class BakeOff : MainGameScript
                 {
                     int targetBox = -1;
                     // The search runs from the last box down and stops at the first box with an
-                    // inactive slot.
+                    // inactive slot that no loaf is flying to.
                     for (int i = boxes.Length - 1; i >= 0 && targetBox < 0; i--)
                     {
                         foreach (Transform t in boxes[i].transform)
                         {
-                            if (!t.gameObject.activeSelf)
+                            if (!t.gameObject.activeSelf && !takenSpots.Contains(t.gameObject))
                             {
                                 targetBox = i;
                                 break;
@@ -289,7 +296,7 @@ public class BakeOff : MainGameScript
         for (int i = 0; i < 6; i++)
         {
             Transform bread = box.transform.Find("bread" + i);
-            if (!bread.gameObject.activeSelf)
+            if (!bread.gameObject.activeSelf && !takenSpots.Contains(bread.gameObject))
             {
                 return bread.gameObject;
             }

@@ -79,13 +79,13 @@ public class BeanShooterLevel : MonoBehaviour
                 // stop without waking the collider
                 if (b.velocity.magnitude > 0)
                 {
-                    // A bean slower than 0.1 is stopped and counts as at rest, which ends the
-                    // check for this frame.
+                    // A bean slower than 0.1 is stopped and counts as at rest; the check goes on
+                    // with the next bean.
                     if(b.velocity.magnitude < 0.1f)
                     {
                         canClick = true;
                         b.velocity = Vector2.zero;
-                        break;
+                        continue;
                     }
                 }
                 // This means that there is still a bean moving

@@ -76,7 +76,7 @@ public class BreadPaddle : MonoBehaviour
 			{
 				// Steps 4 and 5 both map to VERY_BURNED, and the event fires only on the first
 				// change, so the auto-trash runs once.
-				state = (BreadState)(childIndex-1);
+				state = BreadState.VERY_BURNED;
 				if(state != lastState && BreadStateChanged != null)
 				BreadStateChanged(this,state);
 			}

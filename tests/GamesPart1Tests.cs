@@ -15,18 +15,23 @@ public class GamesPart1Tests
         var game = Build.Go("game").AddComponent<BakeOff>();
         (game.goodFX, game.badFX, game.clickFX) = (Build.Clip("good"), Build.Clip("bad"), Build.Clip("click"));
         game.lifeHUD = Build.Lives(3);
-        var restart = Build.Button("restart", null, -3, -4);
-        var paddle = Build.Button("paddle", null, -3, 0).AddComponent<BreadPaddle>();
-        paddle.restartButton = restart;
-        paddle.highlight = Build.Go("highlight", paddle.gameObject);
-        paddle.yellowBar = Build.Go("bar", paddle.gameObject, 0, -1).transform;
-        paddle.bread = Build.Seq("bread", 5, paddle.gameObject);
-        paddle.breadBakeTime = new NumberRange { min = 2, max = 2 };
+        BreadPaddle Paddle(GameObject restart, float x)
+        {
+            var paddle = Build.Button("paddle", null, x, 0).AddComponent<BreadPaddle>();
+            paddle.restartButton = restart;
+            paddle.highlight = Build.Go("highlight", paddle.gameObject);
+            paddle.yellowBar = Build.Go("bar", paddle.gameObject, 0, -1).transform;
+            paddle.bread = Build.Seq("bread", 5, paddle.gameObject);
+            paddle.breadBakeTime = new NumberRange { min = 2, max = 2 };
+            return paddle;
+        }
+        var (restart, restart2) = (Build.Button("restart", null, -3, -4), Build.Button("restart2", null, 0, -4));
+        var (paddle, paddle2) = (Paddle(restart, -3), Paddle(restart2, 0));
         var box = Build.Button("box", null, 3, 5);
         for (int i = 0; i < 6; i++)
             Build.Go("bread" + i, box, i, 1).SetActive(false);
-        game.paddels = new[] { paddle };
-        game.restartButtons = new[] { restart };
+        game.paddels = new[] { paddle, paddle2 };
+        game.restartButtons = new[] { restart, restart2 };
         game.boxes = new[] { box };
         game.trash = Build.Go("trash", null, 0, -7);
         Build.Play();
@@ -35,14 +40,16 @@ public class GamesPart1Tests
         Build.Click(restart);
         Assert.True(paddle.gameObject.activeSelf);
         Assert.False(restart.activeSelf);
-        Player.Run(2.1f);
+        Player.Run(1.7f);
+        Assert.Equal(BreadPaddle.BreadState.VERY_BURNED, paddle.state);
+        Player.Run(0.4f);
         Assert.Equal(BreadPaddle.BreadState.VERY_BURNED, paddle.state);
         Player.Run(0.5f);
         Assert.False(paddle.gameObject.activeSelf);
         Assert.Equal(game.trash.transform.position, paddle.bread.transform.position);
         Assert.True(restart.activeSelf);
 
-        for (int slot = 0; slot < 6; slot++)
+        for (int slot = 0; slot < 4; slot++)
         {
             Build.Click(restart);
             Player.Run(0.5f);
@@ -63,6 +70,14 @@ public class GamesPart1Tests
             Assert.True(box.transform.GetChild(slot).gameObject.activeSelf);
             Assert.False(paddle.gameObject.activeSelf);
         }
+        // Two loaves sent within one flight fill two slots.
+        Build.Click(restart);
+        Build.Click(restart2);
+        Player.Run(0.9f);
+        Build.Click(paddle);
+        Build.Click(paddle2);
+        Player.Run(0.5f);
+        Assert.True(box.transform.GetChild(5).gameObject.activeSelf);
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
     }
 
@@ -110,7 +125,7 @@ public class GamesPart1Tests
                 current = game.currentLevel;
             }
             Assert.Equal(beans, current.beans.Length);
-            var bean = current.beans.First(b => b.gameObject.activeSelf).gameObject;
+            var bean = current.beans.Last(b => b.gameObject.activeSelf).gameObject;
             Build.Click(bean);
             var arrow = Object.FindObjectOfType<ArrowAndBar>().arrow;
             Assert.Equal(bean.transform.position, arrow.position);
@@ -123,6 +138,14 @@ public class GamesPart1Tests
             Player.Click(0, 6);
             Assert.Equal(2u, bean.GetComponent<ObjectSequence>().CurrentChildIndex);
             Assert.Null(Object.FindObjectOfType<ArrowAndBar>());
+            if (current.beans[0].gameObject != bean)
+            {
+                // A slow bean before the flying one leaves clicks off.
+                current.beans[0].velocity = new Vector2(0.05f, 0);
+                Player.Step();
+                Build.Click(current.beans[0]);
+                Assert.Null(Object.FindObjectOfType<ArrowAndBar>());
+            }
             Player.Run(0.5f);
             Assert.False(bean.activeSelf);
             Assert.Same(current, game.currentLevel);
