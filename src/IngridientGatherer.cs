@@ -99,13 +99,16 @@ public class IngridientGatherer : MainGameScript
 
 	private void addItem()
 	{
-		// Refills the spawn points once all are used; if none are free even after that, spawning
-		// stops and is not rescheduled.
+		// Refills the spawn points once all are used; if none are free even after that, the next
+		// try is scheduled.
 		if(!spawnRandom.randomRule.hasNumbersLeft())
 			spawnRandom.randomRule.Reset();
 
 		if(!spawnRandom.randomRule.hasNumbersLeft())
+		{
+			Invoke("addItem",addItemInterval);
 			return;
+		}
 
 
 		int spawnIndex = spawnRandom.getRandom();
@@ -174,6 +177,7 @@ public class IngridientGatherer : MainGameScript
 					{
 						Debug.Log("END GAME BAD");
 						canClick = false;
+						CancelInvoke();
                         die(0);
 
 					}
@@ -188,6 +192,7 @@ public class IngridientGatherer : MainGameScript
 				{
 						Debug.Log("END GAME BAD");
 						canClick = false;
+						CancelInvoke();
                         die(0);
                 }
 			}

@@ -74,9 +74,9 @@ public class PaperPlaneGame : MainGameScript
     {
         if (done) return;
 
-        // A percent of the way from startX scaled by endX; the bar moves from -18.21 at 0% to 0 at
-        // 100%, which wins.
-        float progress = ((this.plane.transform.position.x - this.startX) * 100) / this.endX;
+        // A percent of the way from startX to endX; the bar moves from -18.21 at 0% to 0 at 100%,
+        // which wins.
+        float progress = ((this.plane.transform.position.x - this.startX) * 100) / (this.endX - this.startX);
         this.progressBar.localPosition = new Vector3((float)-18.21 - (float)-18.21 * (progress / 100f), 0, 0);
 
         if (this.progressBar.localPosition.x >= 0)

@@ -17,6 +17,7 @@ public class QualefenWood : MonoBehaviour
     public QualefenYChanger qualefen;
     public ObjectSequence[] scoreLogs;
     private int logsCollected = 0;
+    private bool lost = false;
 
     private KeyboardEventSystem keyboard;
 
@@ -54,13 +55,14 @@ public class QualefenWood : MonoBehaviour
             // The map stops scrolling while the hit effect plays and resumes in badEffectDone.
             DOTween.Pause("MAP_TWEEN");
 
-            // The canMove check stops a second hit from ending the game twice.
-            if (mainScript.lifeHUD.decreaseLifes() == 0 && qualefen.canMove)
+            // The lost flag stops a second hit from ending the game twice or playing on after it.
+            if (mainScript.lifeHUD.decreaseLifes() == 0 && !lost)
             {
+                lost = true;
                 qualefen.canMove = false;
                 mainScript.EndGameBad();
             }
-            else
+            else if (!lost)
             {
                 Instantiate(badEffectPrefab, effectTarget.position, Quaternion.identity).ParticleSystemDone += badEffectDone;
                 Destroy(other.gameObject);
@@ -73,6 +75,9 @@ public class QualefenWood : MonoBehaviour
 
     private void badEffectDone(ParticleSystemEvent target)
     {
+        if (lost)
+            return;
+
         qualefen.canMove = true;
         DOTween.Play("MAP_TWEEN");
     }

@@ -83,6 +83,7 @@ public class WoodLoader : MonoBehaviour {
                 {
                     Debug.Log("END GAME BAD");
                     canClick = false;
+                    CancelInvoke();
                     mainScript.EndGameBad();
                 }
             }

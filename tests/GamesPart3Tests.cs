@@ -139,6 +139,9 @@ public class GamesPart3Tests
         Assert.Equal(0.5f, first.CurrentChild.GetComponent<SpriteRenderer>().color.a, 1);
         Player.Run(0.52f);
         Assert.False(first);
+        game.itemDisapearSpeed = 3;
+        Player.Run(3);
+        Assert.Equal(4, Object.FindObjectsOfType<SequenceMouseEvent>().Length);
 
         var targets = game.numbers.Select(n => (int)n.CurrentChildIndex + 1).ToArray();
         var counts = new int[3];

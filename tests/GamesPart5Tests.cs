@@ -43,6 +43,7 @@ public class GamesPart5Tests
         foreach (var icon in icons)
             icon.SetActive(false);
         var lifts = new[] { Trigger("lift0", null, 6, 0, 40), Trigger("lift1", null, 10, 0, 40) };
+        game.startX = 20;
         game.endX = 60;
         Build.Play();
         Player.Run(0.2f);
@@ -165,6 +166,53 @@ public class GamesPart5Tests
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
         Player.Run(1.2f);
         Assert.All(loader.trucks, truck => Assert.False(truck.activeSelf));
+
+        // Two rocks met in one step take the last life: the game ends and nothing plays on.
+        Build.Scene();
+        manager = Build.Go("manager").AddComponent<QualefenLevelManager>();
+        Clips(manager);
+        manager.lifeHUD = Build.Lives(2);
+        wood = manager.level1 = Build.Go("level1").AddComponent<QualefenWood>();
+        (wood.mainScript, wood.effectTarget, wood.badEffectPrefab, wood.scoreLogs) = (manager, wood.transform, Build.Effect(), new ObjectSequence[2]);
+        player = wood.qualefen = Build.Button("player", wood.gameObject).AddComponent<QualefenYChanger>();
+        player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        map = Build.Go("map", wood.gameObject);
+        Trigger("rock", map, 8, 0);
+        Trigger("rock", map, 8, 0);
+        (mapTween = map.AddComponent<SceneTween>()).id = "MAP_TWEEN";
+        mapTween.moveTo = new Vector3(-20, 0);
+        (manager.level2 = Build.Go("level2").AddComponent<WoodLoader>()).gameObject.SetActive(false);
+        Build.Play();
+        Build.Until(() => MainGameInfo.outcome != null, 1);
+        mapX = map.transform.position.x;
+        Player.Run(1.5f);
+        Assert.Equal(mapX, map.transform.position.x);
+        Assert.False(player.canMove);
+
+        // A wrong click that takes the last life ends the game, and no log comes after it.
+        Build.Scene();
+        manager = Build.Go("manager").AddComponent<QualefenLevelManager>();
+        Clips(manager);
+        manager.lifeHUD = Build.Lives(1);
+        (manager.level1 = Build.Go("level1").AddComponent<QualefenWood>()).gameObject.SetActive(false);
+        loader = manager.level2 = Build.Go("level2").AddComponent<WoodLoader>();
+        (loader.mainScript, loader.badEffectPrefab) = (manager, Player.NewPrefab("sparks"));
+        loader.trucks = new[] { Build.Button("truck0", null, 0, 0), Build.Button("truck1", null, 0, 3) };
+        loader.signs = new[] { Build.Button("sign0", null, -5, 0), Build.Button("sign1", null, -5, 3) };
+        loader.logSpawn = Build.Go("spawn", null, -10, -5).transform;
+        logTarget = loader.logTarget = Build.Go("target", null, -8, -5).transform;
+        logPrefab = Player.NewPrefab("log");
+        Build.Go("0", logPrefab);
+        loader.logPrefab = logPrefab.AddComponent<ObjectSequence>();
+        (loader.logInterval, loader.logSpeed) = (0.5f, 0.2f);
+        Build.Play();
+        Build.Until(() => Arrived() != null);
+        Build.Click(loader.trucks[1]);
+        Assert.Equal(MainGameInfo.OutcomeType.BAD, MainGameInfo.outcome);
+        MainGameInfo.outcome = null;
+        Player.Run(2);
+        Assert.Null(MainGameInfo.outcome);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<ObjectSequence>(), s => s.name == "log(Clone)");
     }
 
     [Fact]
