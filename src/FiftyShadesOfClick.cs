@@ -163,7 +163,7 @@ public class FiftyShadesOfClick : MainGameScript
 				flyToTarget(target, flyTargets[selectedCount - 1]);
 				return;
 			}
-			else if (target.CurrentChildIndex == lastSelection + 1)
+			else if (target.CurrentChildIndex == lastSelection + 1 && target.CurrentChildIndex % 3 != 0)
 			{
 				Debug.Log ("Good click!");
 				sManager.Play(clickFXClip);

@@ -192,7 +192,7 @@ public class FruitCollector : MainGameScript
              Invoke("addBird", (float)birdTimeRandom.getRandom(false));
         else
         {
-            CocoaFruit birdMainFruit;
+            CocoaFruit birdMainFruit = null;
 
             List<CocoaFruit> goodFruits = new List<CocoaFruit>();
             foreach (CocoaFruit f in currentFruits)
@@ -207,11 +207,10 @@ public class FruitCollector : MainGameScript
             {
                 ArrayUtils.randomizeList(ref goodFruits);
                 birdMainFruit = goodFruits[0];
-            } else
+            } else if (currentFruits.Count > 0)
             {
                 Randomizer fruitRandomizer = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(currentFruits, false);
-                // If every fruit is ripe, the bird picks any current fruit. With no fruit at all,
-                // this indexes an empty list.
+                // If every fruit is ripe, the bird picks any current fruit.
                 birdMainFruit = currentFruits[fruitRandomizer.getRandom(false)];
             }
 
@@ -291,15 +290,13 @@ public class FruitCollector : MainGameScript
             fruit.FruitRottedAway += fruitRottedAway;
             currentFruits.Add(fruit);
             fruit.gameObject.AddComponent<CocoaFruitEvent>().MouseEvent += fruitClick;
-            // The same randomizer gives bird delays in seconds, but fruit delays are divided by
-            // 1000, so the fruit interval settings are in milliseconds.
-            Invoke("addFruit", fruitTimeRandom.getRandom(false) / 1000.0f);
+            Invoke("addFruit", (float)fruitTimeRandom.getRandom(false));
         } else
         {
             Debug.Log("Cant generate now, trying again later!");
             // While there are too many fruits, or generation has stopped, the loop keeps
             // rescheduling itself; CancelInvoke in stopGame is what ends it.
-            Invoke("addFruit", fruitTimeRandom.getRandom(false) / 1000.0f);
+            Invoke("addFruit", (float)fruitTimeRandom.getRandom(false));
         }
     }
 

@@ -141,11 +141,11 @@ public class GemShooter : MainGameScript
                 die(0);
                 return;
             }
+            canShoot = true;
         }
 
         // Reached after a landing or a discard; a new gem is loaded at once, even while the
-        // landing tween still runs.
-        canShoot = true;
+        // landing tween still runs, but after a landing shooting waits for doCheckBoard.
         addGemToShooter();
     }
 
@@ -162,6 +162,8 @@ public class GemShooter : MainGameScript
     /// </summary>
     private void doCheckBoard(ObjectSequence gem)
     {
+        // Shooting comes back here; a row shift, the level end or a loss below turn it off again.
+        canShoot = true;
         var currentPoint = grid.getPositionOfDirectChild(gem.transform.parent.gameObject);
         var hit = getGoodNeighbors(currentPoint, gem.CurrentChildIndex);
 

@@ -138,6 +138,13 @@ public class GamesPart2Tests
         Build.Click(game.resetButton);
         Player.Step();
         Assert.True(reset == null);
+        Pick(i => i == 0);
+        Pick(i => i == 1);
+        Build.Until(() => Object.FindObjectsOfType<ObjectSequence>().Where(s => s.transform.parent?.name == "strip(Clone)" && s.transform.position.x < 9).Select(s => s.CurrentChildIndex).Intersect(new uint[] { 2, 3 }).Count() == 2, 60);
+        Pick(i => i == 2);
+        Pick(i => i == 3);
+        Assert.Contains("bad", Build.Playing());
+        Player.Run(1);
         for (int c = 0; c < 5; c++)
         {
             for (int s = 0; s < 3; s++)
@@ -182,9 +189,11 @@ public class GamesPart2Tests
         game.positionHolder = Build.Go("positions").transform;
         for (int p = 0; p < 3; p++)
             Build.Go("position", game.positionHolder.gameObject, p * 4 - 4, 2 - p * 2);
-        (game.fruitGenerationIntervalMin, game.fruitGenerationIntervalMax, game.maxFruitsOnScreen) = (100, 100, 3);
+        (game.fruitGenerationIntervalMin, game.fruitGenerationIntervalMax, game.maxFruitsOnScreen) = (0, 1, 3);
         Build.Play();
         Player.Run(0.3f);
+        Assert.Equal(2, Fruits().Length);
+        Player.Run(0.8f);
         var fruits = Fruits();
         Assert.Equal(3, fruits.Length);
 
@@ -199,8 +208,9 @@ public class GamesPart2Tests
         fruits[2].fruitAnimHelper.TweenEvent("RawEnd");
         fruits[2].fruitAnimHelper.TweenEvent("RipeEnd");
         Assert.Equal(("rotten", CocoaFruit.FruitState.AFTER_GOOD), (fruits[2].fruitAnim.playedState, fruits[2].currentState));
+        fruits[2].fruitAnimHelper.TweenEvent("RottenEnd");
 
-        Player.Run(1.7f);
+        Player.Run(2.9f);
         var first = GameObject.Find("bird(Clone)");
         Build.Click(first);
         Assert.Equal(-1, first.transform.localScale.x);
@@ -284,16 +294,23 @@ public class GamesPart2Tests
 
         string Board() => string.Concat(shooter.grid.Select(cell => cell.transform.childCount));
         Assert.Equal("111000", Board());
-        foreach (var board in new[] { "111010", "111110", "101100" })
+        foreach (var board in new[] { "111010", "111110" })
         {
             Player.Click(-5, -6);
             Player.Run(1);
             Assert.Equal(board, Board());
         }
+        Player.Click(-5, -6);
+        Build.Until(() => Board() == "111111");
+        Player.Click(-5, -6);
+        Player.Run(1);
+        Assert.Equal("101100", Board());
         Assert.Equal(90, cannon.transform.eulerAngles.z, 3);
         At(20, 0, shooter.progressBar);
         Assert.Null(MainGameInfo.outcome);
         Player.Run(1.8f);
         Assert.Equal(MainGameInfo.OutcomeType.GOOD, MainGameInfo.outcome);
+        Player.Click(-5, -6);
+        Assert.DoesNotContain("shoot", Build.Playing());
     }
 }
