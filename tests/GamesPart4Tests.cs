@@ -167,22 +167,28 @@ public class GamesPart4Tests
     [InlineData(0.55f, MainGameInfo.OutcomeType.BAD)]
     public void MilkTransporterJumpsPausesOnAnObstacleHitAndAtTheRoadEndWinsWithHalfTheBarLeft(float damage, MainGameInfo.OutcomeType outcome)
     {
-        Build.Scene();
-        var game = Build.Go("game").AddComponent<MilkTransporter>();
-        (game.jumpFX, game.badFX, game.goodFX) = (Build.Clip("jump"), Build.Clip("bad"), Build.Clip("good"));
-        game.goodEffectPrefab = Build.Effect();
-        var car = game.car = Build.Button("car");
-        car.AddComponent<Rigidbody2D>().isKinematic = true;
-        game.carAnimator = car.AddComponent<Animator>();
-        game.greenBar = Build.Go("bar");
-        game.damage = damage;
-        var map = Build.Go("map");
-        game.obstacles = new[] { Build.Button("obstacle", map, 4.3f), Build.Button("obstacle", map, 11) };
-        foreach (var obstacle in game.obstacles)
-            obstacle.GetComponent<BoxCollider2D>().isTrigger = true;
-        var road = map.AddComponent<SceneTween>();
-        (road.moveTo, road.time, road.onDone, road.onDoneMethod) = (new Vector3(-16, 0, 0), 4, game, "RoadEnd");
-        Build.Play();
+        GameObject car = null, map = null;
+        MilkTransporter Scene(params float[] obstacleXs)
+        {
+            Build.Scene();
+            var game = Build.Go("game").AddComponent<MilkTransporter>();
+            (game.jumpFX, game.badFX, game.goodFX) = (Build.Clip("jump"), Build.Clip("bad"), Build.Clip("good"));
+            game.goodEffectPrefab = Build.Effect();
+            car = game.car = Build.Button("car");
+            car.AddComponent<Rigidbody2D>().isKinematic = true;
+            game.carAnimator = car.AddComponent<Animator>();
+            game.greenBar = Build.Go("bar");
+            game.damage = damage;
+            map = Build.Go("map");
+            game.obstacles = obstacleXs.Select(x => Build.Button("obstacle", map, x)).ToArray();
+            foreach (var obstacle in game.obstacles)
+                obstacle.GetComponent<BoxCollider2D>().isTrigger = true;
+            var road = map.AddComponent<SceneTween>();
+            (road.moveTo, road.time, road.onDone, road.onDoneMethod) = (new Vector3(-16, 0, 0), 4, game, "RoadEnd");
+            Build.Play();
+            return game;
+        }
+        var game = Scene(4.3f, 11);
 
         Player.Click(0, -5);
         Assert.Contains("jump", Build.Playing());
@@ -211,19 +217,7 @@ public class GamesPart4Tests
         Assert.Equal(outcome, MainGameInfo.outcome);
 
         // A hit in the rise: a click after the pause waits for the jump's own descent to land.
-        Build.Scene();
-        game = Build.Go("game").AddComponent<MilkTransporter>();
-        (game.jumpFX, game.badFX, game.goodFX) = (Build.Clip("jump"), Build.Clip("bad"), Build.Clip("good"));
-        car = game.car = Build.Button("car");
-        car.AddComponent<Rigidbody2D>().isKinematic = true;
-        game.carAnimator = car.AddComponent<Animator>();
-        game.greenBar = Build.Go("bar");
-        map = Build.Go("map");
-        game.obstacles = new[] { Build.Button("obstacle", map, 2.2f) };
-        game.obstacles[0].GetComponent<BoxCollider2D>().isTrigger = true;
-        road = map.AddComponent<SceneTween>();
-        (road.moveTo, road.time) = (new Vector3(-16, 0, 0), 4);
-        Build.Play();
+        game = Scene(2.2f);
         Player.Click(0, -5);
         Player.Run(0.4f);
         Assert.Equal("hit", game.carAnimator.playedState);

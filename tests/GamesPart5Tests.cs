@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using EduUtils;
 using EduUtils.Events;
+using EduUtils.GameUtil;
 using EduUtils.Visual;
 using Headless;
 using UnityEngine;
@@ -80,51 +81,64 @@ public class GamesPart5Tests
     [Fact]
     public void WoodChangesLanesCollectsLogsPausesMapOnHitThenSortsLogsIntoTrucksUntilFourAreGone()
     {
-        Build.Scene();
-        var manager = Build.Go("manager").AddComponent<QualefenLevelManager>();
-        Clips(manager);
-        var hud = manager.lifeHUD = Build.Lives(4);
-        var wood = manager.level1 = Build.Go("level1").AddComponent<QualefenWood>();
-        wood.mainScript = manager;
-        wood.effectTarget = wood.transform;
-        wood.badEffectPrefab = Build.Effect();
-        var player = wood.qualefen = Build.Button("player", wood.gameObject).AddComponent<QualefenYChanger>();
-        player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-        player.yPositions = new float[] { 2, 0, -2 };
-        var scores = wood.scoreLogs = new[] { Build.Seq("score0", 2, wood.gameObject), Build.Seq("score1", 2, wood.gameObject) };
-        var map = Build.Go("map", wood.gameObject);
-        Trigger("log", map, 4, 2);
-        Trigger("rock", map, 8, 0);
-        var mapTween = map.AddComponent<SceneTween>();
-        mapTween.id = "MAP_TWEEN";
-        mapTween.moveTo = new Vector3(-20, 0);
-        mapTween.time = 2;
-        mapTween.onDone = wood;
-        mapTween.onDoneMethod = "endGameGood";
-
-        var loader = manager.level2 = Build.Go("level2").AddComponent<WoodLoader>();
-        loader.gameObject.SetActive(false);
-        loader.mainScript = manager;
-        loader.goodEffectPrefab = loader.badEffectPrefab = Player.NewPrefab("sparks");
-        loader.trucks = new GameObject[4];
-        loader.signs = new GameObject[4];
-        loader.animators = new Animator[4];
-        for (int i = 0; i < 4; i++)
+        QualefenLevelManager manager = null;
+        LifeHUD hud = null;
+        QualefenWood wood = null;
+        QualefenYChanger player = null;
+        ObjectSequence[] scores = null;
+        GameObject map = null, logPrefab = null;
+        SceneTween mapTween = null;
+        WoodLoader loader = null;
+        Transform logTarget = null;
+        void Scene(int lives)
         {
-            loader.trucks[i] = Build.Button("truck" + i, loader.gameObject, 0, 3 * i);
-            for (int slot = 1; slot <= 5; slot++)
-                Build.Go(slot.ToString(), loader.trucks[i]).SetActive(false);
-            loader.animators[i] = loader.trucks[i].AddComponent<Animator>();
-            loader.signs[i] = Build.Button("sign" + i, loader.gameObject, -5, 3 * i);
+            Build.Scene();
+            manager = Build.Go("manager").AddComponent<QualefenLevelManager>();
+            Clips(manager);
+            hud = manager.lifeHUD = Build.Lives(lives);
+            wood = manager.level1 = Build.Go("level1").AddComponent<QualefenWood>();
+            wood.mainScript = manager;
+            wood.effectTarget = wood.transform;
+            wood.badEffectPrefab = Build.Effect();
+            player = wood.qualefen = Build.Button("player", wood.gameObject).AddComponent<QualefenYChanger>();
+            player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            player.yPositions = new float[] { 2, 0, -2 };
+            scores = wood.scoreLogs = new[] { Build.Seq("score0", 2, wood.gameObject), Build.Seq("score1", 2, wood.gameObject) };
+            map = Build.Go("map", wood.gameObject);
+            Trigger("log", map, 4, 2);
+            Trigger("rock", map, 8, 0);
+            mapTween = map.AddComponent<SceneTween>();
+            mapTween.id = "MAP_TWEEN";
+            mapTween.moveTo = new Vector3(-20, 0);
+            mapTween.time = 2;
+            mapTween.onDone = wood;
+            mapTween.onDoneMethod = "endGameGood";
+
+            loader = manager.level2 = Build.Go("level2").AddComponent<WoodLoader>();
+            loader.gameObject.SetActive(false);
+            loader.mainScript = manager;
+            loader.goodEffectPrefab = loader.badEffectPrefab = Player.NewPrefab("sparks");
+            loader.trucks = new GameObject[4];
+            loader.signs = new GameObject[4];
+            loader.animators = new Animator[4];
+            for (int i = 0; i < 4; i++)
+            {
+                loader.trucks[i] = Build.Button("truck" + i, loader.gameObject, 0, 3 * i);
+                for (int slot = 1; slot <= 5; slot++)
+                    Build.Go(slot.ToString(), loader.trucks[i]).SetActive(false);
+                loader.animators[i] = loader.trucks[i].AddComponent<Animator>();
+                loader.signs[i] = Build.Button("sign" + i, loader.gameObject, -5, 3 * i);
+            }
+            loader.logSpawn = Build.Go("spawn", loader.gameObject, -10, -5).transform;
+            logTarget = loader.logTarget = Build.Go("target", loader.gameObject, -8, -5).transform;
+            logPrefab = Player.NewPrefab("log");
+            for (int i = 0; i < 4; i++)
+                Build.Go(i.ToString(), logPrefab);
+            loader.logPrefab = logPrefab.AddComponent<ObjectSequence>();
+            loader.logInterval = 0.5f;
+            loader.logSpeed = 0.2f;
         }
-        loader.logSpawn = Build.Go("spawn", loader.gameObject, -10, -5).transform;
-        var logTarget = loader.logTarget = Build.Go("target", loader.gameObject, -8, -5).transform;
-        var logPrefab = Player.NewPrefab("log");
-        for (int i = 0; i < 4; i++)
-            Build.Go(i.ToString(), logPrefab);
-        loader.logPrefab = logPrefab.AddComponent<ObjectSequence>();
-        loader.logInterval = 0.5f;
-        loader.logSpeed = 0.2f;
+        Scene(4);
         Build.Play();
 
         Player.Key(KeyCode.UpArrow);
@@ -168,20 +182,8 @@ public class GamesPart5Tests
         Assert.All(loader.trucks, truck => Assert.False(truck.activeSelf));
 
         // Two rocks met in one step take the last life: the game ends and nothing plays on.
-        Build.Scene();
-        manager = Build.Go("manager").AddComponent<QualefenLevelManager>();
-        Clips(manager);
-        manager.lifeHUD = Build.Lives(2);
-        wood = manager.level1 = Build.Go("level1").AddComponent<QualefenWood>();
-        (wood.mainScript, wood.effectTarget, wood.badEffectPrefab, wood.scoreLogs) = (manager, wood.transform, Build.Effect(), new ObjectSequence[2]);
-        player = wood.qualefen = Build.Button("player", wood.gameObject).AddComponent<QualefenYChanger>();
-        player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-        map = Build.Go("map", wood.gameObject);
+        Scene(2);
         Trigger("rock", map, 8, 0);
-        Trigger("rock", map, 8, 0);
-        (mapTween = map.AddComponent<SceneTween>()).id = "MAP_TWEEN";
-        mapTween.moveTo = new Vector3(-20, 0);
-        (manager.level2 = Build.Go("level2").AddComponent<WoodLoader>()).gameObject.SetActive(false);
         Build.Play();
         Build.Until(() => MainGameInfo.outcome != null, 1);
         mapX = map.transform.position.x;
@@ -190,24 +192,12 @@ public class GamesPart5Tests
         Assert.False(player.canMove);
 
         // A wrong click that takes the last life ends the game, and no log comes after it.
-        Build.Scene();
-        manager = Build.Go("manager").AddComponent<QualefenLevelManager>();
-        Clips(manager);
-        manager.lifeHUD = Build.Lives(1);
-        (manager.level1 = Build.Go("level1").AddComponent<QualefenWood>()).gameObject.SetActive(false);
-        loader = manager.level2 = Build.Go("level2").AddComponent<WoodLoader>();
-        (loader.mainScript, loader.badEffectPrefab) = (manager, Player.NewPrefab("sparks"));
-        loader.trucks = new[] { Build.Button("truck0", null, 0, 0), Build.Button("truck1", null, 0, 3) };
-        loader.signs = new[] { Build.Button("sign0", null, -5, 0), Build.Button("sign1", null, -5, 3) };
-        loader.logSpawn = Build.Go("spawn", null, -10, -5).transform;
-        logTarget = loader.logTarget = Build.Go("target", null, -8, -5).transform;
-        logPrefab = Player.NewPrefab("log");
-        Build.Go("0", logPrefab);
-        loader.logPrefab = logPrefab.AddComponent<ObjectSequence>();
-        (loader.logInterval, loader.logSpeed) = (0.5f, 0.2f);
+        Scene(1);
+        wood.gameObject.SetActive(false);
+        loader.gameObject.SetActive(true);
         Build.Play();
         Build.Until(() => Arrived() != null);
-        Build.Click(loader.trucks[1]);
+        Build.Click(loader.trucks[(Arrived().CurrentChildIndex + 1) % 4]);
         Assert.Equal(MainGameInfo.OutcomeType.BAD, MainGameInfo.outcome);
         MainGameInfo.outcome = null;
         Player.Run(2);
