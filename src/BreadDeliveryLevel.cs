@@ -53,9 +53,9 @@ public class BreadDeliveryLevel : EduUtils.Interface.MainGameScript
             house.CurrentChildChanged += houseChanged;
         }
 
-        foreach (GameObject temp in otherObjects)
+        foreach (GameObject otherObject in otherObjects)
         {
-            temp.AddComponent<MouseEventSystem>().MouseEvent += otherObjectClick;
+            otherObject.AddComponent<MouseEventSystem>().MouseEvent += otherObjectClick;
         }
 
         car.AddComponent<ColliderEventSystem>().TriggerEntered += carTriggerEnter;
@@ -125,10 +125,10 @@ public class BreadDeliveryLevel : EduUtils.Interface.MainGameScript
         }
     }
 
-    private void houseChanged(ObjectSequence sprite, uint index)
+    private void houseChanged(ObjectSequence house, uint index)
     {
-        if (null == sprite.gameObject.GetComponent<MouseEventSystem>())
-            sprite.gameObject.AddComponent<MouseEventSystem>().MouseEvent += houseClick;
+        if (null == house.gameObject.GetComponent<MouseEventSystem>())
+            house.gameObject.AddComponent<MouseEventSystem>().MouseEvent += houseClick;
     }
 
     private void otherObjectClick(GameObject target, MouseEventType type)
