@@ -47,9 +47,9 @@ public class DeliveryLevelManager : EduUtils.Interface.MainGameScript
 
         levelRandom = new Randomizer(levels);
 
-        foreach (BreadDeliveryLevel bfl in levels)
+        foreach (BreadDeliveryLevel level in levels)
         {
-            bfl.LevelDone += levelDone;
+            level.LevelDone += levelDone;
         }
 
         currentLevelIndex = levelRandom.getRandom();
