@@ -35,8 +35,8 @@ public class FarmerLevelManager : MainGameScript
     void showCurrentLevel()
     {
         // Hides every level first so that only the current one is active.
-        foreach (var l in levels)
-            l.gameObject.SetActive(false);
+        foreach (var level in levels)
+            level.gameObject.SetActive(false);
         levels[currentLevelIndex].gameObject.SetActive(true);
         // Subscribes once per level shown. Each level fires into this handler, which moves on to
         // the next level.
