@@ -61,8 +61,7 @@ public class FiftyShadesOfClick : MainGameScript
 			StartCoroutine(doAnimDelay(cauldrons[i]));
 		}
 
-		MouseEventSystem resetGO = resetButton.AddComponent<MouseEventSystem>();
-		resetGO.MouseEvent += doReset;
+		resetButton.AddComponent<MouseEventSystem>().MouseEvent += doReset;
 	}
 
 	private void doReset(GameObject target,EduUtils.Events.MouseEventType type)
@@ -264,20 +263,20 @@ public class FiftyShadesOfClick : MainGameScript
 	/// </summary>
 	private int getCompleteCount()
 	{
-		int returnValue = 0;
-		foreach (ColorCauldron item in cauldrons)
+		int completeCount = 0;
+		foreach (ColorCauldron cauldron in cauldrons)
 		{
-			if (item.isComplete)
+			if (cauldron.isComplete)
 			{
-				if (!item.tick.activeSelf)
+				if (!cauldron.tick.activeSelf)
 				{
 					sManager.Play(goodFXClip);
-					item.tick.SetActive(true);
+					cauldron.tick.SetActive(true);
 				}
- 				returnValue++;
+ 				completeCount++;
 			}
 		}
 
-		return returnValue;
+		return completeCount;
 	}
 }
