@@ -166,9 +166,9 @@ public class FruitCollector : MainGameScript
         proggresbarIncreaseAmmount = 15.47f / fruitsToCollect;
 
         positions = new List<Vector3>();
-        foreach (Transform c in positionHolder)
+        foreach (Transform point in positionHolder)
         {
-            positions.Add(c.position);
+            positions.Add(point.position);
         }
 
         // positionRandom hands out indexes into positions, and removeFruit gives a slot back so it
@@ -194,19 +194,19 @@ public class FruitCollector : MainGameScript
         {
             CocoaFruit birdMainFruit = null;
 
-            List<CocoaFruit> goodFruits = new List<CocoaFruit>();
-            foreach (CocoaFruit f in currentFruits)
+            List<CocoaFruit> notGoodFruits = new List<CocoaFruit>();
+            foreach (CocoaFruit fruit in currentFruits)
             {
-                // The list is called goodFruits, but it collects fruit that is not ripe yet or
+                // notGoodFruits collects fruit that is not ripe yet or
                 // already rotten; the bird aims at one of those first.
-                if (f.currentState != CocoaFruit.FruitState.GOOD)
-                    goodFruits.Add(f);
+                if (fruit.currentState != CocoaFruit.FruitState.GOOD)
+                    notGoodFruits.Add(fruit);
             }
 
-            if (goodFruits.Count > 0)
+            if (notGoodFruits.Count > 0)
             {
-                ArrayUtils.randomizeList(ref goodFruits);
-                birdMainFruit = goodFruits[0];
+                ArrayUtils.randomizeList(ref notGoodFruits);
+                birdMainFruit = notGoodFruits[0];
             } else if (currentFruits.Count > 0)
             {
                 Randomizer fruitRandomizer = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(currentFruits, false);
@@ -220,21 +220,21 @@ public class FruitCollector : MainGameScript
                 return;
             }
 
-            Transform tempBird = Instantiate(birdPrefab);
-            Vector3 startPosition = tempBird.position;
+            Transform bird = Instantiate(birdPrefab);
+            Vector3 startPosition = bird.position;
             startPosition.y = birdMainFruit.transform.position.y;
-            tempBird.position = startPosition;
-            Vector3 tempEndPos = startPosition;
+            bird.position = startPosition;
+            Vector3 endPos = startPosition;
             // Mirroring x makes the bird fly across the screen to the other side at the height of
             // the fruit.
-            tempEndPos.x *= -1;
-            tempBird.DOMove(tempEndPos, birdFlySpedd).SetEase(Ease.Linear).OnComplete(() => {
-                birdDone(tempBird);
+            endPos.x *= -1;
+            bird.DOMove(endPos, birdFlySpedd).SetEase(Ease.Linear).OnComplete(() => {
+                birdDone(bird);
             });
             // The trigger handler removes whatever fruit the bird touches along its path, not only
             // the fruit it aimed at.
-            tempBird.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += birdHitFruit;
-            tempBird.gameObject.AddComponent<MouseEventSystem>().MouseEvent += birdClick;
+            bird.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += birdHitFruit;
+            bird.gameObject.AddComponent<MouseEventSystem>().MouseEvent += birdClick;
             Invoke("addBird", (float)birdTimeRandom.getRandom(false));
         }
     }
@@ -356,8 +356,8 @@ public class FruitCollector : MainGameScript
     /// </summary>
     private void stopGame()
     {
-        foreach (CocoaFruit f in currentFruits)
-            Destroy(f.gameObject);
+        foreach (CocoaFruit fruit in currentFruits)
+            Destroy(fruit.gameObject);
         canClick = false;
         canGenerateBird = false;
         canGenerateFruit = false;
