@@ -241,10 +241,10 @@ public class GemClicker : MainGameScript
 							Quaternion.identity);
 						Destroy(target.gameObject);
 
-						float increaseY = progressBar.position.y + proggresbarIncreaseAmmount;
+						float newY = progressBar.position.y + proggresbarIncreaseAmmount;
 						//Hardcoded overflow setter
-						if (increaseY > -0.05f) increaseY = 0.01f;
-						progressBar.position = new Vector3(progressBar.position.x, increaseY, 0);
+						if (newY > -0.05f) newY = 0.01f;
+						progressBar.position = new Vector3(progressBar.position.x, newY, 0);
 
 						if (progressBar.position.y >= 0)
 						{
