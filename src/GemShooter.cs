@@ -89,20 +89,20 @@ public class GemShooter : MainGameScript
         var dist = float.PositiveInfinity;
         // Only empty cells in the row of the hit gem or a higher-numbered row qualify, so a gem
         // never lands above the gem it hit.
-        var parent = grid.getPositionOfDirectChild(other.transform.parent.gameObject);
+        var hitPoint = grid.getPositionOfDirectChild(other.transform.parent.gameObject);
 
 
-        foreach (GameObject go in grid)
+        foreach (GameObject cell in grid)
         {
-            var point = grid.getPositionOfDirectChild(go);
+            var point = grid.getPositionOfDirectChild(cell);
 
-            if (go.transform.childCount == 0 && point.x >= parent.x)
+            if (cell.transform.childCount == 0 && point.x >= hitPoint.x)
             {
-                var tdist = Vector3.Distance(eventTarget.transform.position, go.transform.position);
-                if (tdist < dist)
+                var cellDist = Vector3.Distance(eventTarget.transform.position, cell.transform.position);
+                if (cellDist < dist)
                 {
-                    target = go;
-                    dist = tdist;
+                    target = cell;
+                    dist = cellDist;
                 }
             }
         }
@@ -123,18 +123,18 @@ public class GemShooter : MainGameScript
             // No free cell was found; if the last row is also full the board is lost, otherwise
             // play goes on.
             Destroy(eventTarget.gameObject);
-            var la = grid.Length - 1;
-            var check = false;
-            for (var i = 0; i < grid[la].Length; i++)
+            var lastRow = grid.Length - 1;
+            var hasEmptyCell = false;
+            for (var i = 0; i < grid[lastRow].Length; i++)
             {
-                if (grid[la][i].transform.childCount == 0)
+                if (grid[lastRow][i].transform.childCount == 0)
                 {
-                    check = true;
+                    hasEmptyCell = true;
                     break;
                 }
             }
 
-            if (!check)
+            if (!hasEmptyCell)
             {
                 Debug.Log("end game bad!");
                 canShoot = false;
@@ -168,24 +168,24 @@ public class GemShooter : MainGameScript
         var hit = getGoodNeighbors(currentPoint, gem.CurrentChildIndex);
 
         // The effect array is indexed by colour index, so it needs one entry per gem colour.
-        var ef = effects[gem.CurrentChildIndex];
+        var effectPrefab = effects[gem.CurrentChildIndex];
         
         // The flood fill includes the landed gem itself, so three means two matching neighbours.
         if (hit.Count >= 3)
         {
 
-            var bla = false;
+            var soundPlayed = false;
 
             foreach (var p in hit)
             {
-                if (!bla)
+                if (!soundPlayed)
                 {
                     mainScript.sManager.Play(mainScript.explodeFXClip);
-                    bla = true;
+                    soundPlayed = true;
                 }
 
                 Destroy(grid[p.x][p.y].transform.GetChild(0).gameObject);
-                Instantiate(ef, grid[p.x][p.y].transform.position, Quaternion.identity);
+                Instantiate(effectPrefab, grid[p.x][p.y].transform.position, Quaternion.identity);
 
             }
 
@@ -215,18 +215,18 @@ public class GemShooter : MainGameScript
         else
         {
             // No match; the game is lost only when the last row has no empty cell.
-            var check = false;
-            var la = grid.Length - 1;
-            for (var i = 0; i < grid[la].Length; i++)
+            var hasEmptyCell = false;
+            var lastRow = grid.Length - 1;
+            for (var i = 0; i < grid[lastRow].Length; i++)
             {
-                if (grid[la][i].transform.childCount == 0)
+                if (grid[lastRow][i].transform.childCount == 0)
                 {
-                    check = true;
+                    hasEmptyCell = true;
                     break;
                 }
             }
 
-            if (!check)
+            if (!hasEmptyCell)
             {
                 Debug.Log("end game bad!");
                 canShoot = false;
@@ -247,20 +247,20 @@ public class GemShooter : MainGameScript
 
         // Gems in the last row that are still attached upward fall off, since there is no row
         // below them.
-        var la = grid.Length - 1;
-        for (var i = 0; i < grid[la].Length; i++)
+        var lastRow = grid.Length - 1;
+        for (var i = 0; i < grid[lastRow].Length; i++)
         {
-            if (grid[la][i].transform.childCount == 0) continue;
-            if (hasAbove(new GridPoint(la, i)))
+            if (grid[lastRow][i].transform.childCount == 0) continue;
+            if (hasAbove(new GridPoint(lastRow, i)))
             {
-                var go = grid[la][i].transform.GetChild(0);
-                go.transform.parent = null;
-                go.gameObject.GetComponent<Collider2D>().enabled = false;
-                var childObject = go.gameObject;
+                var gemTransform = grid[lastRow][i].transform.GetChild(0);
+                gemTransform.transform.parent = null;
+                gemTransform.gameObject.GetComponent<Collider2D>().enabled = false;
+                var childObject = gemTransform.gameObject;
 
                 // The falling gem is unparented and its collider disabled, so it no longer counts
                 // as a board gem or catches shots.
-                go.DOMoveY(-7f, 0.8f)
+                gemTransform.DOMoveY(-7f, 0.8f)
                     .SetEase(Ease.Linear)
                     .OnComplete(() => flyDone(ref childObject));
 
@@ -271,7 +271,7 @@ public class GemShooter : MainGameScript
         yield return new WaitForSeconds(0.5f);
 
         var newPositions = new List<GridPoint>();
-        var oldParents = new List<GameObject>();
+        var movedGems = new List<GameObject>();
         // Collects every gem that is still attached, meaning row 0 or connected upward, for a move
         // one row down.
         for (var i = 0; i < grid.Length; i++)
@@ -286,13 +286,13 @@ public class GemShooter : MainGameScript
                     {
                         point.x++;
                         newPositions.Add(point);
-                        oldParents.Add(grid[i][j].transform.GetChild(0).gameObject);
+                        movedGems.Add(grid[i][j].transform.GetChild(0).gameObject);
                     }
                     else if (hasAbove(new GridPoint(i, j)))
                     {
                         point.x++;
                         newPositions.Add(point);
-                        oldParents.Add(grid[i][j].transform.GetChild(0).gameObject);
+                        movedGems.Add(grid[i][j].transform.GetChild(0).gameObject);
                     }
                 }
             }
@@ -301,10 +301,10 @@ public class GemShooter : MainGameScript
 
         // Reparenting happens after the scan, so moved gems are not read twice from their new
         // cells.
-        for (var i = 0; i < oldParents.Count; i++)
+        for (var i = 0; i < movedGems.Count; i++)
         {
-            oldParents[i].transform.parent = grid[newPositions[i].x][newPositions[i].y].transform;
-            oldParents[i].transform.localPosition = Vector3.zero;
+            movedGems[i].transform.parent = grid[newPositions[i].x][newPositions[i].y].transform;
+            movedGems[i].transform.localPosition = Vector3.zero;
         }
 
         // Row 0 is empty after the shift and gets a full row of new gems.
@@ -361,9 +361,9 @@ public class GemShooter : MainGameScript
             if (grid[n.x][n.y].transform.childCount == 0 || known.Contains(n))
                 continue;
 
-            var go = grid[n.x][n.y].GetComponentInChildren<ObjectSequence>();
+            var gem = grid[n.x][n.y].GetComponentInChildren<ObjectSequence>();
 
-            if (go == null || go.CurrentChildIndex != typeToCheck) continue;
+            if (gem == null || gem.CurrentChildIndex != typeToCheck) continue;
 
             known.Add(n);
             getGoodNeighbors(n, typeToCheck, known);
