@@ -447,13 +447,13 @@ public class GemFinder : MainGameScript
         obstacles = new List<GameObject>();
         for (int i = 0; i < numberOfObstacles; i++)
         {
-            GameObject go = Instantiate(obstaclePrefab, bagPosition.position, Quaternion.identity);
+            GameObject obstacle = Instantiate(obstaclePrefab, bagPosition.position, Quaternion.identity);
 
             if (!rndObstacle.randomRule.hasNumbersLeft())
             {
                 rndObstacle.randomRule.Reset();
             }
-            go.GetComponent<ObjectSequence>().setCurrentChildIndex(rndObstacle.getRandom(false)-1);
+            obstacle.GetComponent<ObjectSequence>().setCurrentChildIndex(rndObstacle.getRandom(false)-1);
 
             while (true)
             {
@@ -471,15 +471,15 @@ public class GemFinder : MainGameScript
                 break;
             }
         
-            go.transform.parent = grid[x][y].transform;
-            go.transform.localPosition = Vector3.zero;
-            obstacles.Add(go);
+            obstacle.transform.parent = grid[x][y].transform;
+            obstacle.transform.localPosition = Vector3.zero;
+            obstacles.Add(obstacle);
         }
         
         bombs = new List<GameObject>();
         for (int i = 0; i < numberOfBombs; i++)
         {
-            GameObject go = Instantiate(bombPrefab, bagPosition.position, Quaternion.identity);
+            GameObject bomb = Instantiate(bombPrefab, bagPosition.position, Quaternion.identity);
 
             while (true)
             {
@@ -495,10 +495,10 @@ public class GemFinder : MainGameScript
                 break;
             }
         
-            go.transform.parent = grid[x][y].transform;
-            go.transform.DOLocalMove(Vector3.zero, 1).SetEase(Ease.Linear);
-            go.transform.DOScale(Vector3.one, 1).SetEase(Ease.Linear); 
-            bombs.Add(go);
+            bomb.transform.parent = grid[x][y].transform;
+            bomb.transform.DOLocalMove(Vector3.zero, 1).SetEase(Ease.Linear);
+            bomb.transform.DOScale(Vector3.one, 1).SetEase(Ease.Linear); 
+            bombs.Add(bomb);
         }
 
         clockHand.eulerAngles = Vector3.zero;
