@@ -89,9 +89,9 @@ public class IngridientGatherer : MainGameScript
 		// index plus one.
 		numberRandomizer = new Randomizer(numbers[0].children);
 
-		foreach(ObjectSequence indicator in numbers)
+		foreach(ObjectSequence number in numbers)
 		{
-			indicator.setCurrentChildIndex(numberRandomizer.getRandom());
+			number.setCurrentChildIndex(numberRandomizer.getRandom());
 		}
 
 		addItem();
@@ -115,10 +115,10 @@ public class IngridientGatherer : MainGameScript
 		Transform spawnPoint = spawnPoints[spawnIndex];
 
 
-		Randomizer r = procRandomizer.getRandom(true) <= goodItemProc? goodRandomizer : badRandomizer;
+		Randomizer itemRandomizer = procRandomizer.getRandom(true) <= goodItemProc? goodRandomizer : badRandomizer;
 
-		ObjectSequence item = (ObjectSequence)Object.Instantiate(ingridientPrefab);
-		item.setCurrentChildIndex(r.getRandom());
+		ObjectSequence item = Object.Instantiate(ingridientPrefab);
+		item.setCurrentChildIndex(itemRandomizer.getRandom());
 
 		item.transform.position = spawnPoint.transform.position;
 
