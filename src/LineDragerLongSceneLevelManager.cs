@@ -10,7 +10,7 @@ public class LineDragerLongSceneLevelManager : LongSceneLevelManager {
     /// LineDragger of the current active item, null between cleanUpAction and the next
     /// createAction.
     /// </summary>
-    LineDragger target;
+    LineDragger lineDragger;
     CapitolEventSystem eventSystemInstance;
 
     protected override void Start()
@@ -26,15 +26,15 @@ public class LineDragerLongSceneLevelManager : LongSceneLevelManager {
     {
         base.createAction(actionObject);
         // The active item must contain a LineDragger, otherwise the next line fails on null.
-        target = LongSceneActiveItem.GetComponentInChildren<LineDragger>();
-        target.LevelDone += HandleDone;
+        lineDragger = LongSceneActiveItem.GetComponentInChildren<LineDragger>();
+        lineDragger.LevelDone += HandleDone;
     }
 
     public override void cleanUpAction()
     {
         // Removing a handler that HandleDone already removed has no effect.
-        target.LevelDone -= HandleDone;
-        target = null;
+        lineDragger.LevelDone -= HandleDone;
+        lineDragger = null;
         base.cleanUpAction();
     }
 
@@ -64,18 +64,18 @@ public class LineDragerLongSceneLevelManager : LongSceneLevelManager {
     void OnPauseButtonEvent(GameObject parameter)
     {
         // Unity's bool conversion also treats a destroyed LineDragger as false.
-        if (target)
+        if (lineDragger)
         {
-            target.Pause();
+            lineDragger.Pause();
         }
     }
 
     //Play animation
     void OnWaveButtonEvent(GameObject parameters)
     {
-        if (target)
+        if (lineDragger)
         {
-            target.Play();
+            lineDragger.Play();
         }
     }
 
@@ -89,7 +89,7 @@ public class LineDragerLongSceneLevelManager : LongSceneLevelManager {
         // createAction is acted on.
         if(isUnlocked)
             unlockLearningElement();
-        target.LevelDone -= HandleDone;
+        lineDragger.LevelDone -= HandleDone;
     }
 
 }
