@@ -188,16 +188,16 @@ public class LineDragger : MonoBehaviour {
     {
         // Cleared first, which also lets waypoints be dragged again.
         pathTween = null;
-        bool comp = true;
+        bool allCoinsCollected = true;
         // The level succeeds only if every coin is inactive. An empty coins array counts as
         // success.
         foreach(GameObject coin in coins)
         {
             if (coin.activeSelf)
-                comp = false;
+                allCoinsCollected = false;
         }
         if (LevelDone != null)
-            LevelDone(comp);
+            LevelDone(allCoinsCollected);
     }
 
 }
