@@ -136,7 +136,7 @@ public class MatchSymbols : MainGameScript
         rndCardToClick = new Randomizer(2, cardToShow.children.Length, false);
         // Picks the one position that receives the correct card. Every other position is a
         // distractor.
-        int rnd = UnityEngine.Random.Range(0, levels[currentLevel].Length);
+        int goodCardPosition = UnityEngine.Random.Range(0, levels[currentLevel].Length);
         for (int i = 0, randValue = 0; i < levels[currentLevel].Length; i++)
         {
             // Adds a handler each round, so repeated rounds on the same level would add more.
@@ -144,7 +144,7 @@ public class MatchSymbols : MainGameScript
             levels[currentLevel].elements[i]
                 .GetOrAddComponent<MouseEventSystem>().MouseEvent += CardClick;
 
-            if (i == rnd)
+            if (i == goodCardPosition)
                 cardToClickSpriteIndexes[i] = goodCardIndex * 2 + 2;
             else
             {
@@ -187,7 +187,7 @@ public class MatchSymbols : MainGameScript
         sManager.Play(flipFXClip);
 
         foreach (var element in levels[currentLevel])
-            ((GameObject)element).transform.DOScale(Vector3.zero, cardFlipTime)
+            element.transform.DOScale(Vector3.zero, cardFlipTime)
                 .SetEase(Ease.Linear);
         yield return new WaitForSeconds(cardFlipTime + 0.1f);
         for (int i = 0; i < levels[currentLevel].Length; i++)
