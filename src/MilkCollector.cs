@@ -83,14 +83,12 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
 
 
 
-        foreach (GameObject o in grid)
+        foreach (GameObject cell in grid)
         {
-            MouseEventSystem mouseTrigger = o.AddComponent<MouseEventSystem>();
-            mouseTrigger.MouseEvent += cellClick;
+            cell.AddComponent<MouseEventSystem>().MouseEvent += cellClick;
         }
 
-        MouseEventSystem badZoneMouse = badZone.AddComponent<MouseEventSystem>();
-        badZoneMouse.MouseEvent += badZoneClick;
+        badZone.AddComponent<MouseEventSystem>().MouseEvent += badZoneClick;
 
         // The bar climbs from y -10 to 0, so each bottle adds 10 / target. For example, 5 bottles
         // give 2 units per bottle.
@@ -105,17 +103,17 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
     /// </summary>
     private void putQ()
     {
-        int a = -1;
+        int faceIndex = -1;
         if(procRandom.getRandom() <= goodAnimalProcPerDifficulty[difficulty])
         {
-            a = getGoodAnimalIndex();
+            faceIndex = getGoodAnimalIndex();
         }
         else
         {
-            a = badAnimalRandom.getRandom();
+            faceIndex = badAnimalRandom.getRandom();
         }
 
-        animalFace.setCurrentChildIndex(a);
+        animalFace.setCurrentChildIndex(faceIndex);
         canClick = true;
         canClickBad = true;
     }
@@ -284,8 +282,8 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
 
         for(int i = 1; i < group.Count; i++)
         {
-            GridPoint newPos = group[i];
-            Transform child = grid[newPos.x][newPos.y].transform.GetChild(0);
+            GridPoint point = group[i];
+            Transform child = grid[point.x][point.y].transform.GetChild(0);
 
             child.DOMove(origin.position, 0.5f);
         }
@@ -299,11 +297,11 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
 
         yield return new WaitForSeconds(0.8f);
 
-        foreach (GridPoint newPos in group)
+        foreach (GridPoint point in group)
         {
             // Skips cells whose child is already gone.
-            if (grid[newPos.x][newPos.y].transform.childCount > 0)
-                Destroy(grid[newPos.x][newPos.y].transform.GetChild(0).gameObject);
+            if (grid[point.x][point.y].transform.childCount > 0)
+                Destroy(grid[point.x][point.y].transform.GetChild(0).gameObject);
         }
 
 
@@ -365,11 +363,11 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
             {
                 if (!result.Contains(p))
                 {
-                    ObjectSequence m = grid[p.x][p.y].GetComponentInChildren<ObjectSequence>();
+                    ObjectSequence animal = grid[p.x][p.y].GetComponentInChildren<ObjectSequence>();
 
-                    if (m != null)
+                    if (animal != null)
                     {
-                        if (m.CurrentChildIndex == typeToCheck)
+                        if (animal.CurrentChildIndex == typeToCheck)
                         {
                             result.Add(p);
                             getGoodNeighbors(grid.getNeighbors(p), typeToCheck, result);
@@ -387,13 +385,13 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
     /// </summary>
     private void generateGrid()
     {
-        foreach (GameObject o in grid)
+        foreach (GameObject cell in grid)
         {
-            while(o.transform.childCount > 0)
+            while(cell.transform.childCount > 0)
             {
                 // DestroyImmediate is needed because the child counts checked below have to drop
                 // at once; a deferred Destroy would leave this loop spinning.
-                DestroyImmediate(o.transform.GetChild(0).gameObject);
+                DestroyImmediate(cell.transform.GetChild(0).gameObject);
             }
         }
 
@@ -413,19 +411,19 @@ public class MilkCollector : EduUtils.Interface.MainGameScript
         List<GridPoint> existingPointsAnimals = new List<GridPoint>();
         for(int i = 0; i < pregenAnimalsCounts; i++)
         {
-            bool pRandom = false;
+            bool pointFound = false;
             GridPoint randomPoint = null;
             // Retries until the cell is empty and far enough from the animals listed. This can
             // loop forever if the grid can't fit the required distance.
-            while (pRandom == false)
+            while (pointFound == false)
             {
                 randomPoint = grid.getRandomPoint();
                 if (grid[randomPoint.x][randomPoint.y].transform.childCount == 0)
                 {
                     if (existingPointsAnimals.Count == 0)
-                        pRandom = true;
+                        pointFound = true;
                     else
-                        pRandom = isOutOfRange(randomPoint, existingPointsAnimals, pregenAnimalMinDistance);
+                        pointFound = isOutOfRange(randomPoint, existingPointsAnimals, pregenAnimalMinDistance);
                 }
 
             }
