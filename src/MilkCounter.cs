@@ -68,39 +68,39 @@ public class MilkCounter : EduUtils.Interface.MainGameScript
         // First crate after 1 s, then one every crateSpawnInterval.
         InvokeRepeating("putQ", 1, crateSpawnInterval); //First shows up at 1 second
 
-        foreach(GameObject g in numberButtons)
+        foreach(GameObject button in numberButtons)
         {
-            g.AddComponent<MouseEventSystem>().MouseEvent += MilkCounter_MouseEvent;
+            button.AddComponent<MouseEventSystem>().MouseEvent += numberButtonClick;
         }
     }
 
-    private void MilkCounter_MouseEvent(GameObject target, MouseEventType type)
+    private void numberButtonClick(GameObject target, MouseEventType type)
     {
         if(type == MouseEventType.OnMouseDown && canClick)
         {
             sManager.Play(clickFXClip);
 
             //Resetting all the buttons so they are all unpressed
-            foreach (GameObject o in numberButtons)
+            foreach (GameObject button in numberButtons)
             {
-                Vector3 pos = o.transform.position;
+                Vector3 pos = button.transform.position;
                 pos.y = 5.01f;
-                o.transform.position = pos;
+                button.transform.position = pos;
             }
 
             // The button value comes from the last character of its name, so names must end in a
             // single digit.
-            int currTarget = int.Parse(target.name.Substring(target.name.Length - 1));
+            int clickedNumber = int.Parse(target.name.Substring(target.name.Length - 1));
 
             // Clicking the selected button again clears the selection and leaves every button
             // raised.
-            if (currTarget == currentSelection)
+            if (clickedNumber == currentSelection)
             {
                 currentSelection = -1;
                 return;
             }
 
-            currentSelection = currTarget;
+            currentSelection = clickedNumber;
 
             //Pressing the currently selected button
             Vector3 p = target.transform.position;
@@ -121,11 +121,11 @@ public class MilkCounter : EduUtils.Interface.MainGameScript
         MilkCrate tempCrate = Instantiate<MilkCrate>(cratePrefab);
         tempCrate.transform.position = spawnPosition.transform.position;
 
-        float origT = tCalc.calcTime(spawnPosition.position, targetPosition.position);
+        float travelTime = tCalc.calcTime(spawnPosition.position, targetPosition.position);
 
         tempCrate.FullBottles = bottlesToShow.getRandom();
 
-        tempCrate.transform.DOMove(targetPosition.position, origT).SetEase(Ease.Linear).OnComplete(()=>{
+        tempCrate.transform.DOMove(targetPosition.position, travelTime).SetEase(Ease.Linear).OnComplete(()=>{
             crateDone(tempCrate);
         });
 
@@ -161,16 +161,16 @@ public class MilkCounter : EduUtils.Interface.MainGameScript
                         DOTween.PauseAll();
                         canGenerate = false;
                         CancelInvoke();
-                        spawnEffect.ParticleSystemDone += MilkCounter_ParticleSystemDone;
+                        spawnEffect.ParticleSystemDone += goodEffectDone;
                     }
                     else
                     {
                         //Resetting all the buttons so they are all unpressed
-                        foreach (GameObject o in numberButtons)
+                        foreach (GameObject button in numberButtons)
                         {
-                            Vector3 pos = o.transform.position;
+                            Vector3 pos = button.transform.position;
                             pos.y = 5.01f;
-                            o.transform.position = pos;
+                            button.transform.position = pos;
                         }
 
                         currentSelection = -1;
@@ -209,7 +209,7 @@ public class MilkCounter : EduUtils.Interface.MainGameScript
         }
     }
 
-    private void MilkCounter_ParticleSystemDone(ParticleSystemEvent target)
+    private void goodEffectDone(ParticleSystemEvent target)
     {
         UnityEngine.Debug.Log("end game good");
         canClick = false;
