@@ -25,9 +25,9 @@ public class MilkCrate : MonoBehaviour
         get
         {
             int count = 0;
-            foreach(ObjectSequence o in milkBottles)
+            foreach(ObjectSequence bottle in milkBottles)
             {
-                if (o.CurrentChildIndex == 2)
+                if (bottle.CurrentChildIndex == 2)
                     count++;
             }
 
@@ -44,12 +44,12 @@ public class MilkCrate : MonoBehaviour
     /// <summary>
     /// Returns true the first time each wrong number is tried, then false after that.
     /// </summary>
-    public bool canClickBad(int number)
+    public bool canClickBad(int guess)
     {
-        if (blocked.Contains(number))
+        if (blocked.Contains(guess))
             return false;
 
-        blocked.Add(number);
+        blocked.Add(guess);
         return true;
     }
 
@@ -60,23 +60,23 @@ public class MilkCrate : MonoBehaviour
     /// </summary>
     void setFullBottles(int count)
     {
-        bool[] result = new bool[milkBottles.Length];
+        bool[] isFull = new bool[milkBottles.Length];
 
         for(int i = 0; i < count; i++)
         {
-            result[i] = true;
+            isFull[i] = true;
         }
 
-        for(int i = count; i < result.Length; i++)
+        for(int i = count; i < isFull.Length; i++)
         {
-            result[i] = false;
+            isFull[i] = false;
         }
 
-        EduUtils.Common.ArrayUtils.randomize(ref result);
+        EduUtils.Common.ArrayUtils.randomize(ref isFull);
 
         for (int i = 0; i < milkBottles.Length; i++)
         {
-            if (result[i])
+            if (isFull[i])
                 milkBottles[i].setCurrentChildIndex(2);
 
             else
