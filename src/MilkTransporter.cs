@@ -46,9 +46,9 @@ public class MilkTransporter : EduUtils.Interface.MainGameScript
         goodFXClip = sManager.addSound(goodFX, "SFX");
 
 
-        foreach (GameObject g in obstacles)
+        foreach (GameObject obstacle in obstacles)
         {
-            g.GetOrAddComponent<ColliderEventSystem>().TriggerEntered += ObstacleHit;
+            obstacle.GetOrAddComponent<ColliderEventSystem>().TriggerEntered += ObstacleHit;
         }
 
         carStartingYCoord = car.transform.position.y;
