@@ -298,15 +298,15 @@ public class MowTheWheatLevel : MonoBehaviour
 
         // Numbered wheat has a type name of the form WHEAT_n; the part after the underscore is
         // parsed as its order number, e.g. WHEAT_3 is taken only when lastGoodWheat is 2.
-        int value = int.Parse(cell.elementType.ToString().Split('_')[1]);
-        if (this.lastGoodWheat + 1 == value)
+        int wheatNumber = int.Parse(cell.elementType.ToString().Split('_')[1]);
+        if (this.lastGoodWheat + 1 == wheatNumber)
         {
             //its a good take
             Debug.Log("Good wheat index take here. Add sound maybe?");
             mainScript.sManager.Play(mainScript.goodFXClip);
 
             score.currentValue++;
-            this.lastGoodWheat = value;
+            this.lastGoodWheat = wheatNumber;
 
             //clear the balck list
             badTakes = new List<FarmerGridElement>();
