@@ -47,9 +47,9 @@ public class NecklaceBuilder : MainGameScript
         badFXClip = sManager.addSound(badFX, "SFX");
         clickFXClip = sManager.addSound(clickFX, "SFX");
 
-        foreach (var go in selectShapes)
+        foreach (var shape in selectShapes)
         {
-            go.GetOrAddComponent<SelectableMouseEvent>().MouseEvent += SelectShapeClicked;
+            shape.GetOrAddComponent<SelectableMouseEvent>().MouseEvent += SelectShapeClicked;
         }
 
         // Colour values start at 1 and are shifted to zero-based child indices where they are
@@ -100,16 +100,16 @@ public class NecklaceBuilder : MainGameScript
     /// </summary>
     private void InstantiateColoredShapes(GameObject target)
     {
-        var index = System.Array.IndexOf(selectShapes, target);
+        var shapeIndex = System.Array.IndexOf(selectShapes, target);
         DestroyOldShapes();
         coloredForms = new List<GameObject>();
 
         for (var i = 0; i < coloredFormSpawnPoints.Length; i++)
         {
-            var go = Instantiate(formPrefabs[index], coloredFormSpawnPoints[i].position, Quaternion.identity);
-            go.GetComponent<ObjectSequence>().setCurrentChildIndex(i);
-            go.GetOrAddComponent<SelectableMouseEvent>().MouseEvent += ColoredShapeClicked;
-            coloredForms.Add(go);
+            var coloredForm = Instantiate(formPrefabs[shapeIndex], coloredFormSpawnPoints[i].position, Quaternion.identity);
+            coloredForm.GetComponent<ObjectSequence>().setCurrentChildIndex(i);
+            coloredForm.GetOrAddComponent<SelectableMouseEvent>().MouseEvent += ColoredShapeClicked;
+            coloredForms.Add(coloredForm);
         }
     }
 
@@ -157,9 +157,9 @@ public class NecklaceBuilder : MainGameScript
     {
         if (coloredForms != null && coloredForms.Count > 0)
         {
-            foreach (var go in coloredForms)
+            foreach (var form in coloredForms)
             {
-                Destroy(go);
+                Destroy(form);
             }
         }
     }
@@ -182,14 +182,14 @@ public class NecklaceBuilder : MainGameScript
             // The colour pool refills when empty, so sets with more forms than colours repeat
             // colours.
             if (!rndColor.randomRule.hasNumbersLeft()) rndColor.randomRule.Reset();
-            var index = rndColor.getRandom(false) - 1;
-            var go = hidden.GetChild(i).gameObject;
-            go.GetOrAddComponent<MouseEventSystem>().MouseEvent += HiddenFormClicked;
-            var os = go.GetComponent<ObjectSequence>();
-            os.setCurrentChildIndex(index);
-            os.CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
-            var os2 = toClick.GetChild(i).gameObject.GetComponent<ObjectSequence>();
-            os2.setCurrentChildIndex(index);
+            var colorIndex = rndColor.getRandom(false) - 1;
+            var hiddenForm = hidden.GetChild(i).gameObject;
+            hiddenForm.GetOrAddComponent<MouseEventSystem>().MouseEvent += HiddenFormClicked;
+            var hiddenSequence = hiddenForm.GetComponent<ObjectSequence>();
+            hiddenSequence.setCurrentChildIndex(colorIndex);
+            hiddenSequence.CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
+            var toClickSequence = toClick.GetChild(i).gameObject.GetComponent<ObjectSequence>();
+            toClickSequence.setCurrentChildIndex(colorIndex);
         }
 
         canClick = true;
@@ -222,8 +222,8 @@ public class NecklaceBuilder : MainGameScript
             if (formClickedCount >= sets[currentSet].transform.GetChild(2).childCount)
             {
                 Debug.Log("SET DONE");
-                ParticleSystemCleaner ps = Instantiate(goodEffectPrefab, new Vector3(2.4f, 0f, 0f), Quaternion.identity);
-                ps.ParticleSystemDone += GoodEffectDone;
+                ParticleSystemCleaner goodEffect = Instantiate(goodEffectPrefab, new Vector3(2.4f, 0f, 0f), Quaternion.identity);
+                goodEffect.ParticleSystemDone += GoodEffectDone;
             }
         }
         else
