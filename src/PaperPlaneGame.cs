@@ -52,8 +52,7 @@ public class PaperPlaneGame : MainGameScript
         clickFXClip = sManager.addSound(clickFX, "SFX");
 
         // Add Trigger Events
-        ColliderEventSystem tmp = this.plane.gameObject.AddComponent<ColliderEventSystem>();
-        tmp.TriggerEntered += this.liftArrowHit;
+        this.plane.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += this.liftArrowHit;
     }
 
     private void liftArrowHit(ColliderEventSystem eventTarget, Collider2D other)
@@ -113,9 +112,9 @@ public class PaperPlaneGame : MainGameScript
             if(plane.velocity.x != 11)
             {
 
-                Vector2 tmp = plane.velocity;
-                tmp.x = 11;
-                plane.velocity = tmp;
+                Vector2 velocity = plane.velocity;
+                velocity.x = 11;
+                plane.velocity = velocity;
             }
 
             // Game play
@@ -130,7 +129,7 @@ public class PaperPlaneGame : MainGameScript
                 //Sound effect here
                 sManager.Play(badFXClip);
                 
-                ParticleSystemCleaner tmp = Instantiate(this.badEffectPrefab, this.plane.transform.position, Quaternion.identity);
+                ParticleSystemCleaner badEffect = Instantiate(this.badEffectPrefab, this.plane.transform.position, Quaternion.identity);
 
                 if (lifeHUD.decreaseLifes() == 0)
                 {
@@ -138,7 +137,7 @@ public class PaperPlaneGame : MainGameScript
                     Destroy(plane);
                     
                     // On the last life, the loss is reported only after the effect finishes.
-                    tmp.ParticleSystemDone += badEffectDone;
+                    badEffect.ParticleSystemDone += badEffectDone;
                 }
             }
 
