@@ -26,9 +26,9 @@ public class QualefenYChanger : MonoBehaviour
         if (index >= yPositions.Length)
             index = yPositions.Length - 1;
 
-        Vector3 temp = transform.position;
-        temp.y = yPositions[index];
-        transform.position = temp;
+        Vector3 position = transform.position;
+        position.y = yPositions[index];
+        transform.position = position;
         _currentIndex = index;
     }
 }
