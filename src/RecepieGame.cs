@@ -73,10 +73,10 @@ public class RecepieGame : MainGameScript
 
 
         // for each item, attach MouseEvent listener
-        foreach (var i in items)
+        foreach (var item in items)
         {
-            i.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += itemMouseClick;
-            originalItemPositions.Add(i.transform.position);
+            item.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += itemMouseClick;
+            originalItemPositions.Add(item.transform.position);
         }
 
 
@@ -259,8 +259,8 @@ public class RecepieGame : MainGameScript
         recepieItemSelector.transform.localScale = circlePlaceholders[0].localScale;
 
         // randomize items
-        foreach (var i in items)
-            i.setCurrentChildIndex(itemRandom.getRandom(false));
+        foreach (var item in items)
+            item.setCurrentChildIndex(itemRandom.getRandom(false));
 
         canClick = true;
 
