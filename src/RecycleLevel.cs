@@ -72,8 +72,7 @@ public class RecycleLevel : MainGameScript
         //Add level lever events
         foreach (GameObject lever in levers)
         {
-            MouseEventSystem tmp = lever.AddComponent<MouseEventSystem>();
-            tmp.MouseEvent += this.leverClick;
+            lever.AddComponent<MouseEventSystem>().MouseEvent += this.leverClick;
         }
 
         //Initialize move lists
@@ -149,16 +148,15 @@ public class RecycleLevel : MainGameScript
         // bad item.
         item.setCurrentChildIndex(rnd.getRandom(false));
 
-        ColliderEventSystem tmpTriggerEvent = item.gameObject.AddComponent<ColliderEventSystem>();
-        tmpTriggerEvent.TriggerEntered += this.triggerEnter;
+        item.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += this.triggerEnter;
         
         item.transform.parent = gameObject.transform;
 
         //Move scripts
-        Tweener tempTween = item.transform.DOMove(target.position, itemMoveSpeed, false).SetEase(Ease.Linear);
-        moveTweens[index].Add(tempTween);
-        tempTween.OnComplete(
-            () => { this.itemDone(item, tempTween, index); return; }
+        Tweener moveTween = item.transform.DOMove(target.position, itemMoveSpeed, false).SetEase(Ease.Linear);
+        moveTweens[index].Add(moveTween);
+        moveTween.OnComplete(
+            () => { this.itemDone(item, moveTween, index); return; }
             );
 
         currentItems[index].Add(item.gameObject);
@@ -236,11 +234,11 @@ public class RecycleLevel : MainGameScript
         {
             tween.Pause();
         }
-        foreach (GameObject i in currentItems[leverIndex])
+        foreach (GameObject item in currentItems[leverIndex])
         {
-            if (i != null)
+            if (item != null)
             {
-                i.transform.DOPause();
+                item.transform.DOPause();
             }
         }
 
@@ -302,9 +300,9 @@ public class RecycleLevel : MainGameScript
 
         // The level ends only when every can has reached toCollectPerCan.
         bool isGameDone = true;
-        foreach (int num in collected)
+        foreach (int count in collected)
         {
-            if (num < toCollectPerCan)
+            if (count < toCollectPerCan)
             {
                 isGameDone = false;
             }
@@ -334,10 +332,9 @@ public class RecycleLevel : MainGameScript
 
     private void changeDoor(int doorIndex, int state)
     {
-        ObjectSequence[] seq = doors[doorIndex].GetComponentsInChildren<ObjectSequence>();
-        foreach (ObjectSequence i in seq)
+        foreach (ObjectSequence doorPart in doors[doorIndex].GetComponentsInChildren<ObjectSequence>())
         {
-            i.setCurrentChildIndex(state);
+            doorPart.setCurrentChildIndex(state);
         }
     }
 }
