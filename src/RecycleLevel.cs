@@ -48,7 +48,7 @@ public class RecycleLevel : MainGameScript
 
     public int toCollectPerCan = 6;
     private int[] collected;
-    private ObjectSequence[] lastHitDoor;
+    private ObjectSequence[] lastItemAtDoor;
 
     Randomizer procRandom;
     Randomizer goodRandom;
@@ -66,7 +66,7 @@ public class RecycleLevel : MainGameScript
         goodRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(0, lastGoodItemIndex, false);
         badRandom = Randomizer.CreateRandomizer<RandomizerRules.SemiRandom>(lastGoodItemIndex + 1, 14, false);
 
-        lastHitDoor = new ObjectSequence[levers.Length];
+        lastItemAtDoor = new ObjectSequence[levers.Length];
         collected = new int[levers.Length];
 
         //Add level lever events
@@ -198,7 +198,7 @@ public class RecycleLevel : MainGameScript
 
         // A later trigger on the same lane overwrites the earlier one, so only the newest item can
         // be thrown.
-        lastHitDoor[index] = eventTarget.gameObject.GetComponent<ObjectSequence>();
+        lastItemAtDoor[index] = eventTarget.gameObject.GetComponent<ObjectSequence>();
     }
 
     private void itemDone(ObjectSequence item, Tweener currentTween, int arrayIndex)
@@ -242,18 +242,18 @@ public class RecycleLevel : MainGameScript
             }
         }
 
-        if (lastHitDoor[leverIndex] != null)
+        if (lastItemAtDoor[leverIndex] != null)
         {
             // The item's move tween is taken out of the lane list before being killed, so
             // closeDoor does not try to resume it.
-            moveTweens[leverIndex].Remove(DOTween.TweensByTarget(lastHitDoor[leverIndex].transform, false)[0] as Tweener);
-            lastHitDoor[leverIndex].transform.DOKill(false);
-            lastHitDoor[leverIndex].transform.DOMove(trashFlyTarget[leverIndex].position, 0.5f).SetEase(Ease.Linear);
-            // The closure reads lastHitDoor[leverIndex] when the scale finishes, so that slot must
+            moveTweens[leverIndex].Remove(DOTween.TweensByTarget(lastItemAtDoor[leverIndex].transform, false)[0] as Tweener);
+            lastItemAtDoor[leverIndex].transform.DOKill(false);
+            lastItemAtDoor[leverIndex].transform.DOMove(trashFlyTarget[leverIndex].position, 0.5f).SetEase(Ease.Linear);
+            // The closure reads lastItemAtDoor[leverIndex] when the scale finishes, so that slot must
             // still hold this item until recycleDone clears it.
-            lastHitDoor[leverIndex].transform.DOScale(Vector3.zero, 0.5f).OnComplete(() => { recycleDone(lastHitDoor[leverIndex], leverIndex); });
+            lastItemAtDoor[leverIndex].transform.DOScale(Vector3.zero, 0.5f).OnComplete(() => { recycleDone(lastItemAtDoor[leverIndex], leverIndex); });
 
-            if (lastHitDoor[leverIndex].CurrentChildIndex <= lastGoodItemIndex)
+            if (lastItemAtDoor[leverIndex].CurrentChildIndex <= lastGoodItemIndex)
             {
                 correctEffects[leverIndex].Play();
             }
@@ -267,7 +267,7 @@ public class RecycleLevel : MainGameScript
 
     private void recycleDone(ObjectSequence item, int leverIndex)
     {
-        lastHitDoor[leverIndex] = null;
+        lastItemAtDoor[leverIndex] = null;
         // Its move tween was killed, so itemDone never runs for a thrown item.
         Destroy(item.gameObject);
 
