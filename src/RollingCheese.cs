@@ -133,12 +133,12 @@ public class RollingCheese : MainGameScript {
         {
             if (!alreadyClicked.Contains(target)) {
                 // The clicked child's name must parse as an integer; any other name throws here.
-                int c1 = Int32.Parse(target.name);
+                int clickedNumber = Int32.Parse(target.name);
                 // The shelf piece name must have the form "prefix_number", and the number after
                 // the underscore is compared with the clicked child's name.
-                int c2 = Int32.Parse(shelfCheese[shelfIndexes[currentGoodCheeseIndex]].name.Split('_')[1]);
+                int shelfNumber = Int32.Parse(shelfCheese[shelfIndexes[currentGoodCheeseIndex]].name.Split('_')[1]);
 
-                if (c1 == c2)
+                if (clickedNumber == shelfNumber)
                 {
                     Debug.Log("GOOD CLICK");
                     sManager.Play(clickFXClip);
@@ -197,8 +197,8 @@ public class RollingCheese : MainGameScript {
         }
         else
         {
-            foreach (GameObject c in shelfCheese)
-                c.SetActive(false);
+            foreach (GameObject cheese in shelfCheese)
+                cheese.SetActive(false);
             for (int i = 0; i < rollingCheese.Length; i++) 
             {        
                 // Pieces are put back to their starting x because putQ moves them 20.1 units to
@@ -254,7 +254,7 @@ public class RollingCheese : MainGameScript {
                 currentCheese[i] = rollingCheese[i];
         }
 
-        Randomizer spriteRandomizer, spriteRandomizer2;
+        Randomizer spriteRandomizer, orderRandomizer;
         if (nrOfCheese == 3)
         {
             spriteRandomizer = new Randomizer(1, 3, false);
@@ -269,23 +269,23 @@ public class RollingCheese : MainGameScript {
                 spriteIndexes[i] = spriteRandomizer.getRandom(false) - 1;
             }
         }
-        spriteRandomizer2 = new Randomizer(1, nrOfCheese, false);
+        orderRandomizer = new Randomizer(1, nrOfCheese, false);
 
         for (int i = 0; i < nrOfCheese; i++)
         {
             ObjectSequence sequence = currentCheese[i].GetComponent<ObjectSequence>();
             // The second randomizer chooses which of the prepared sprite indexes this rolling
             // piece shows.
-            sequence.setCurrentChildIndex(spriteIndexes[spriteRandomizer2.getRandom(false) - 1]);
+            sequence.setCurrentChildIndex(spriteIndexes[orderRandomizer.getRandom(false) - 1]);
 
             if (nrOfCheese != 3)
-                shelfIndexes[i] = spriteRandomizer2.randomRule.getLastBlock() - 1;
+                shelfIndexes[i] = orderRandomizer.randomRule.getLastBlock() - 1;
 
-            GameObject gameObject = sequence.CurrentChild;
-            gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += cheeseClicked;
+            GameObject cheeseChild = sequence.CurrentChild;
+            cheeseChild.GetOrAddComponent<MouseEventSystem>().MouseEvent += cheeseClicked;
             if (i > 0)
             {
-                CircleCollider2D mainCollider = gameObject.GetComponent<CircleCollider2D>();
+                CircleCollider2D mainCollider = cheeseChild.GetComponent<CircleCollider2D>();
                 CircleCollider2D otherCollider = currentCheese[i - 1].GetComponent<ObjectSequence>().CurrentChild.GetComponent<CircleCollider2D>();
                 // Each piece is pushed right in steps of 0.01 until its collider no longer
                 // overlaps the piece before it, so no two pieces start on top of each other.
@@ -299,7 +299,7 @@ public class RollingCheese : MainGameScript {
             // Every piece calls cheeseMoveDone when it arrives, and the first call kills all
             // tweens, including the other moves and the spins.
             currentCheese[i].transform.DOMoveX(currentCheese[i].transform.position.x + 20.1f, 3.0f).SetEase(Ease.Linear).OnComplete(cheeseMoveDone);
-            gameObject.transform.DORotate(new Vector3(0, 0, -360), 2.0f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear);
+            cheeseChild.transform.DORotate(new Vector3(0, 0, -360), 2.0f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear);
         }
         // Sorting means the shelf is filled from left to right, whatever order the pieces roll in.
         Array.Sort(shelfIndexes);
