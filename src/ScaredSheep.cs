@@ -14,15 +14,15 @@ public class ScaredSheep : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Vector3 pos = EDUCam.Instance.mousePosition; 
-        pos = EDUCam.Instance.attachedCamera.ScreenToWorldPoint(pos);
-        pos.z = 0f;
+        Vector3 pointerPosition = EDUCam.Instance.mousePosition; 
+        pointerPosition = EDUCam.Instance.attachedCamera.ScreenToWorldPoint(pointerPosition);
+        pointerPosition.z = 0f;
         Vector3 position = transform.position;
 
         // Inside range, the sheep steps straight away from the pointer at speed units per second.
-        if (Vector3.Distance(pos, position) <= range && isScared)
+        if (Vector3.Distance(pointerPosition, position) <= range && isScared)
         {
-            Vector3 diff = position - pos;
+            Vector3 diff = position - pointerPosition;
             diff.Normalize();
             position += diff * (speed * Time.deltaTime);
 
@@ -56,9 +56,9 @@ public class ScaredSheep : MonoBehaviour
         {
             Vector3 diff = oldPosition - transform.position;
             // The sheep is turned to face the direction it came from.
-            float result = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
+            float angle = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
 
-            transform.rotation = Quaternion.AngleAxis(result, Vector3.forward);
+            transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
             oldPosition = transform.position;
         }
     }
