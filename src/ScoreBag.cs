@@ -31,10 +31,10 @@ public class ScoreBag : MonoBehaviour
 			}
 			// The marker moves in proportion to the score, e.g. 3 of 6 with a range from 0 to 2
 			// puts it at y 1.
-			float yPerc = (value * (maxGoldY - minGoldY) / (float)maxValue);
-			yPerc+=minGoldY;
+			float goldY = (value * (maxGoldY - minGoldY) / (float)maxValue);
+			goldY+=minGoldY;
 			Vector3 goldPos = gold.position;
-			goldPos.y = yPerc;
+			goldPos.y = goldY;
 			gold.position = goldPos;
 		}
 	}
