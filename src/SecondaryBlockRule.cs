@@ -27,17 +27,17 @@ public class SecondaryBlockRule : DefaultRandomRule
 
     public void removeSecondaryBlock(Transform transform)
     {
-        int i = -1;
+        int foundIndex = -1;
         foreach (int index in secondaryBlockList.Keys)
         {
             if (secondaryBlockList[index] == transform)
             {
-                i = index;
+                foundIndex = index;
             }
         }
-        if (i != -1)
+        if (foundIndex != -1)
         {
-            secondaryBlockList.Remove(i);
+            secondaryBlockList.Remove(foundIndex);
         }
     }
 
