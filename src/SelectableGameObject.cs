@@ -46,9 +46,9 @@ public class SelectableGameObject : MonoBehaviour {
 		}
 	}
 
-	void attachedSequence_CurrentChildChanged(ObjectSequence sprite, uint index)
+	void attachedSequence_CurrentChildChanged(ObjectSequence sequence, uint index)
 	{
-		target = sprite.gameObject;
+		target = sequence.gameObject;
 	}
 
 	private void showTargetRendererWarning(){
@@ -106,7 +106,7 @@ public class SelectableGameObject : MonoBehaviour {
 					doDestroy (selectionGameObject);
 				}
 				// Create a clone which will become a copy of the target object.
-				selectionGameObject = (GameObject)GameObject.Instantiate (target, target.transform.position, target.transform.rotation);
+				selectionGameObject = GameObject.Instantiate (target, target.transform.position, target.transform.rotation);
 				selectionGameObject.name = "SelectionGameObject";
 				//Remove its "SelectableGameObject.
 				doDestroy (selectionGameObject.GetComponent<SelectableGameObject>());
