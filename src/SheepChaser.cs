@@ -40,15 +40,15 @@ public class SheepChaser : MonoBehaviour
         blackSheepCount = sheepCount.getRandom(false);
 
         ScaredSheep tempSheep;
-        Transform tempTransform;
+        Transform spawnPoint;
 
         for (int i = 0; i < whiteSheepCount; i++)
         {
-            tempSheep = Instantiate(whiteSheepPrefab) as ScaredSheep;
-            tempTransform = sheepSpawnPoints[positionRandom.getRandom(false)];
+            tempSheep = Instantiate(whiteSheepPrefab);
+            spawnPoint = sheepSpawnPoints[positionRandom.getRandom(false)];
             
-            tempSheep.transform.position = tempTransform.position;
-            tempSheep.transform.eulerAngles = tempTransform.eulerAngles;
+            tempSheep.transform.position = spawnPoint.position;
+            tempSheep.transform.eulerAngles = spawnPoint.eulerAngles;
 
             tempSheep.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += sheepTriggerEneter;
             sheep.Add(tempSheep);
@@ -56,11 +56,11 @@ public class SheepChaser : MonoBehaviour
 
         for (int i = 0; i < blackSheepCount; i++)
         {
-            tempSheep = Instantiate(blackSheepPrefab) as ScaredSheep;
-            tempTransform = sheepSpawnPoints[positionRandom.getRandom(false)];
+            tempSheep = Instantiate(blackSheepPrefab);
+            spawnPoint = sheepSpawnPoints[positionRandom.getRandom(false)];
 
-            tempSheep.transform.position = tempTransform.position;
-            tempSheep.transform.eulerAngles = tempTransform.eulerAngles;
+            tempSheep.transform.position = spawnPoint.position;
+            tempSheep.transform.eulerAngles = spawnPoint.eulerAngles;
 
             
 
