@@ -112,8 +112,8 @@ public class SheepCounter : MainGameScript
         {
             // Buttons are ordered by value: index 0 means 1, so IndexOf plus one is the tapped
             // number, e.g. the fourth button stands for 4.
-            int i = System.Array.IndexOf(numberButtons, selectedNumber);
-            i++;
+            int chosenNumber = System.Array.IndexOf(numberButtons, selectedNumber);
+            chosenNumber++;
             List<ScaredSheep> referenceArray;
             if (selectedTarget == leftCircle)
             {
@@ -125,7 +125,7 @@ public class SheepCounter : MainGameScript
             }
 
           
-            if (i == referenceArray.Count)
+            if (chosenNumber == referenceArray.Count)
             {
                 Debug.Log("good click!");
                 mainScript.sManager.Play(mainScript.goodFXClip);
@@ -135,11 +135,11 @@ public class SheepCounter : MainGameScript
                 selectedTarget.Selectable = false;
                 // Captured before the fields are cleared below, so the callback still knows which
                 // button flew.
-                SelectableGameObject temp = selectedNumber;
+                SelectableGameObject flyingButton = selectedNumber;
                 selectedNumber.transform.DOMove(selectedTarget.transform.GetChild(0).position, 1.0f, false).SetEase(Ease.Linear).OnComplete(()
                      =>
                      {
-                         flyDone(temp.transform.position);
+                         flyDone(flyingButton.transform.position);
                      });
             }
             else
@@ -185,12 +185,12 @@ public class SheepCounter : MainGameScript
     {
         for (int i = 0; i < sheepCount; i++)
         {
-            ScaredSheep aux = Instantiate(sheepPrefab) as ScaredSheep;
-            aux.isScared = false;
+            ScaredSheep newSheep = Instantiate(sheepPrefab);
+            newSheep.isScared = false;
             // Needs at least as many spawn points per side as sheep of that colour, up to 5.
-            aux.transform.position = positions[i].position;
-            aux.transform.eulerAngles = positions[i].eulerAngles;
-            sheepArray.Add(aux);
+            newSheep.transform.position = positions[i].position;
+            newSheep.transform.eulerAngles = positions[i].eulerAngles;
+            sheepArray.Add(newSheep);
         }
     }
 }
