@@ -92,7 +92,7 @@ public class SheepShaver : MainGameScript
     {
         sManager.Play(rainFXClip);
 
-        GameObject cloud = Instantiate(cloudPrefab) as GameObject;
+        GameObject cloud = Instantiate(cloudPrefab);
         Vector3 targetPoint = cloud.transform.position;
         // Clouds cross from their spawn x to the mirrored x, so the prefab must not sit at x = 0.
         targetPoint.x *= -1.0f;
@@ -127,8 +127,8 @@ public class SheepShaver : MainGameScript
     void addSheep()
     {
         Debug.Log("add sheep");
-        GameObject sheepNormal = Instantiate(sheepNormalPrefab) as GameObject;
-        GameObject sheepShaved = Instantiate(sheepShavedPrefab, centerPoint.position, Quaternion.identity) as GameObject;
+        GameObject sheepNormal = Instantiate(sheepNormalPrefab);
+        GameObject sheepShaved = Instantiate(sheepShavedPrefab, centerPoint.position, Quaternion.identity);
 
         sheepNormal.transform.position = spawnPoint.position;
 
@@ -173,7 +173,7 @@ public class SheepShaver : MainGameScript
                 return;
        
             
-            ObjectSequence blob = Instantiate(blobPrefab, Vector3.zero, Quaternion.identity) as ObjectSequence;
+            ObjectSequence blob = Instantiate(blobPrefab, Vector3.zero, Quaternion.identity);
             int targetToSpawn = targetRandom.getRandom(false);
             (targetRandom.randomRule as SecondaryBlockRule).addSecondaryBlock(targetToSpawn, blob.transform);
             blob.transform.DOMove(blobTargets[targetToSpawn].position, 0.5f, false).SetEase(Ease.Linear);
@@ -195,20 +195,20 @@ public class SheepShaver : MainGameScript
     {
         if (type == MouseEventType.Up && canClick == true)
         {
-            ParticleSystemCleaner effect = Instantiate(takeEffectPrefab, target.transform.position, Quaternion.identity) as ParticleSystemCleaner;
+            ParticleSystemCleaner effect = Instantiate(takeEffectPrefab, target.transform.position, Quaternion.identity);
             // Child 0 is clean wool; any other index is spoiled and costs a life.
             if (target.CurrentChildIndex == 0)
             {
                 Debug.Log("Good click");
                 sManager.Play(goodFXClip);
 
-                float temp = progressBar.position.y + proggresbarIncreaseAmmount;
+                float newBarY = progressBar.position.y + proggresbarIncreaseAmmount;
                 // The bar is full at y = -5.1; higher values are clamped there.
-                if (temp > -5.1f)
+                if (newBarY > -5.1f)
                 {
-                    temp = -5.1f;
+                    newBarY = -5.1f;
                 }
-                progressBar.position = new Vector3(progressBar.position.x, temp, 0.0f);
+                progressBar.position = new Vector3(progressBar.position.x, newBarY, 0.0f);
             }
             else
             {
