@@ -99,12 +99,12 @@ public class WoodLoader : MonoBehaviour {
         // truck away.
         for(int i = 1; i <= 5; i++)
         {
-            GameObject ph = truck.Find(i.ToString()).gameObject;
-            if (!ph.activeSelf)
+            GameObject placeholder = truck.Find(i.ToString()).gameObject;
+            if (!placeholder.activeSelf)
             {
-                Instantiate(goodEffectPrefab, ph.transform.position, Quaternion.identity);
+                Instantiate(goodEffectPrefab, placeholder.transform.position, Quaternion.identity);
 
-                ph.SetActive(true);
+                placeholder.SetActive(true);
 
                 if (i == 5)
                     done = true;
@@ -144,13 +144,13 @@ public class WoodLoader : MonoBehaviour {
 
         ObjectSequence log = Instantiate(logPrefab, logSpawn.position, logSpawn.rotation);
 
-        int rand = logTypeRandom.getRandom();
+        int logType = logTypeRandom.getRandom();
         // Draws again until the type belongs to a truck that is still open.
-        while (blockedIndexes.Contains(rand))
+        while (blockedIndexes.Contains(logType))
         {
-            rand = logTypeRandom.getRandom();
+            logType = logTypeRandom.getRandom();
         }
-        log.setCurrentChildIndex(rand);
+        log.setCurrentChildIndex(logType);
 
         log.transform.DOMove(logTarget.position, logSpeed).SetEase(Ease.Linear).OnComplete(() => {
             logDone(log);
