@@ -14,7 +14,7 @@ namespace EduUtils
             /// <summary>
             /// Signature of <see cref="CurrentChildChanged"/>: the sequence itself and the new index.
             /// </summary>
-            public delegate void CurrentChildChangedDelegate(ObjectSequence sprite, uint index);
+            public delegate void CurrentChildChangedDelegate(ObjectSequence sequence, uint index);
 
             /// <summary>
             /// Raised by <see cref="setCurrentChildIndex"/> and the <see cref="CurrentChildIndex"/>
