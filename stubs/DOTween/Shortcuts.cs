@@ -66,20 +66,20 @@ namespace DG.Tweening
         /// in 2D top-down mode SetLookAt turns the target about z.</summary>
         public static Tweener DOPath(this Transform t, Vector3[] waypoints, float duration, PathType pathType, PathMode pathMode, int resolution)
         {
-            PathOptions o = new PathOptions();
+            PathOptions options = new PathOptions();
             Tweener tween = new Tweener(t, duration, () =>
             {
                 Vector3[] points = new Vector3[waypoints.Length + 1];
                 points[0] = t.position;
                 waypoints.CopyTo(points, 1);
-                o.path = new CatmullRomPath(points, resolution);
+                options.path = new CatmullRomPath(points, resolution);
             }, p =>
             {
-                Vector3 here = o.path.GetPoint(p);
+                Vector3 here = options.path.GetPoint(p);
                 t.position = here;
-                if (o.lookAhead > 0)
+                if (options.lookAhead > 0)
                 {
-                    Vector3 ahead = o.path.GetPoint(Math.Min(1, p + o.lookAhead));
+                    Vector3 ahead = options.path.GetPoint(Math.Min(1, p + options.lookAhead));
                     float dx = ahead.x - here.x, dy = ahead.y - here.y;
                     if (dx * dx + dy * dy > 1e-10f)
                     {
@@ -89,7 +89,7 @@ namespace DG.Tweening
                     }
                 }
             });
-            tween.pathOptions = o;
+            tween.pathOptions = options;
             return tween;
         }
 
