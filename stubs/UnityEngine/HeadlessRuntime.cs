@@ -297,10 +297,10 @@ namespace UnityEngine
                 co.done = true;
                 return;
             }
-            object y = co.routine.Current;
+            object yielded = co.routine.Current;
             co.yieldFrame = Frame;
-            co.waitKind = y is WaitForSeconds ? 1 : y is WaitForEndOfFrame ? 2 : 0;
-            co.resumeAt = y is WaitForSeconds w ? Now + w.seconds : 0;
+            co.waitKind = yielded is WaitForSeconds ? 1 : yielded is WaitForEndOfFrame ? 2 : 0;
+            co.resumeAt = yielded is WaitForSeconds w ? Now + w.seconds : 0;
         }
 
         private static void RunCoroutines(bool endOfFrame)
