@@ -167,11 +167,11 @@ namespace UnityEngine
         }
 
         /// <summary>Direct child with that name (inactive ones too), or null.</summary>
-        public Transform Find(string n)
+        public Transform Find(string name)
         {
             foreach (Transform t in children)
             {
-                if (t.gameObject.objectName == n)
+                if (t.gameObject.objectName == name)
                 {
                     return t;
                 }
