@@ -6,7 +6,7 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-public class GamesPart1Tests
+public class BakeOffToDryingPaperTests
 {
     [Fact]
     public void BakeOffBakesLoavesIntoTheBoxTrashesABurnedOneAndWinsWhenTheBoxIsFull()

@@ -9,7 +9,7 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-public class GamesPart3Tests
+public class GemFinderToMatchSymbolsTests
 {
     static GameObject Prefab(string name, int children = 0)
     {

@@ -7,7 +7,7 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-public class GamesPart4Tests
+public class MilkCollectorToNecklaceBuilderTests
 {
     static ObjectSequence Seq(GameObject go, int children)
     {

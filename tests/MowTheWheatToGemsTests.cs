@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using Cell = FarmerGridElement.ElementType;
 
-public class GamesPart2Tests
+public class MowTheWheatToGemsTests
 {
     static void At(float x, float y, Component c) => Assert.True(c.transform.position == new Vector3(x, y, 0), c.name + " at " + c.transform.position);
 

@@ -8,7 +8,7 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-public class GamesPart5Tests
+public class PaperPlaneToRecipeTests
 {
     static void Clips(object game)
     {

@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class GamesPart6Tests
+public class RecycleToSheepShaverTests
 {
     const MainGameInfo.OutcomeType Good = MainGameInfo.OutcomeType.GOOD, Bad = MainGameInfo.OutcomeType.BAD;
 
