@@ -104,7 +104,7 @@ public class BakeOff : MainGameScript
                     Debug.Log("END GAME BAD");
                     canClick = false;
                     DOTween.KillAll();
-                    die(0);
+                    die(MainScriptDieType.Dead);
                 }
             }
             foreach (BreadPaddle p in paddels)
@@ -273,7 +273,7 @@ public class BakeOff : MainGameScript
         DOTween.KillAll();
         canClick = false;
         Debug.Log("end game good");
-        die(1);
+        die(MainScriptDieType.Victory);
     }
 
     private void doneBreadFlyToTrash(BreadPaddle paddle)

@@ -69,7 +69,7 @@ public class BeanLevelManager : MainGameScript
         if (currentLevelIndex >= levels.Length)
         {
             Debug.Log("End game good!");
-            die(1);
+            die(MainScriptDieType.Victory);
             return;
         }
 

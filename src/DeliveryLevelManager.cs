@@ -70,7 +70,7 @@ public class DeliveryLevelManager : EduUtils.Interface.MainGameScript
             // Stops clicks on the last level so nothing can be clicked after the win.
             currentLevel.canClick = false;
             Debug.Log("end game good!");
-            die(1);
+            die(EduUtils.Interface.MainScriptDieType.Victory);
         }
     }
 

@@ -147,7 +147,7 @@ public class DryingPaper : MainGameScript
                     canClick = false;
                     CancelInvoke();
                     Debug.Log("END GAME GOOD");
-                    die(1);
+                    die(MainScriptDieType.Victory);
                 }
             }
             else
@@ -161,7 +161,7 @@ public class DryingPaper : MainGameScript
                 {
                     Debug.Log("END GAME BAD");
                     canClick = false;
-                    die(0);
+                    die(MainScriptDieType.Dead);
                 }
             }
         }

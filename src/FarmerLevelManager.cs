@@ -52,7 +52,7 @@ public class FarmerLevelManager : MainGameScript
         if (currentLevelIndex >= levels.Length)
         {
             Debug.Log("end game good!");
-            die(1);
+            die(MainScriptDieType.Victory);
         }
         else
             showCurrentLevel();

@@ -253,7 +253,7 @@ public class FiftyShadesOfClick : MainGameScript
 			DOTween.KillAll();
 			
 			Debug.Log("End game good!");
-			die(1);
+			die(MainScriptDieType.Victory);
 		}
 	}
 

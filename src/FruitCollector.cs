@@ -179,7 +179,7 @@ public class FruitCollector : MainGameScript
 
         // A bird is planned for the first time right away, and after that every addBird call plans
         // the next one.
-        Invoke("addBird", (float)birdTimeRandom.getRandom(false));
+        Invoke("addBird", birdTimeRandom.getRandom(false));
         addFruit();
     }
 
@@ -189,7 +189,7 @@ public class FruitCollector : MainGameScript
     private void addBird()
     {
         if (!canGenerateBird)
-             Invoke("addBird", (float)birdTimeRandom.getRandom(false));
+             Invoke("addBird", birdTimeRandom.getRandom(false));
         else
         {
             CocoaFruit birdMainFruit = null;
@@ -216,7 +216,7 @@ public class FruitCollector : MainGameScript
 
             if (birdMainFruit == null)
             {
-                Invoke("addBird", (float)birdTimeRandom.getRandom(false));
+                Invoke("addBird", birdTimeRandom.getRandom(false));
                 return;
             }
 
@@ -235,7 +235,7 @@ public class FruitCollector : MainGameScript
             // the fruit it aimed at.
             bird.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += birdHitFruit;
             bird.gameObject.AddComponent<MouseEventSystem>().MouseEvent += birdClick;
-            Invoke("addBird", (float)birdTimeRandom.getRandom(false));
+            Invoke("addBird", birdTimeRandom.getRandom(false));
         }
     }
 
@@ -290,13 +290,13 @@ public class FruitCollector : MainGameScript
             fruit.FruitRottedAway += fruitRottedAway;
             currentFruits.Add(fruit);
             fruit.gameObject.AddComponent<CocoaFruitEvent>().MouseEvent += fruitClick;
-            Invoke("addFruit", (float)fruitTimeRandom.getRandom(false));
+            Invoke("addFruit", fruitTimeRandom.getRandom(false));
         } else
         {
             Debug.Log("Cant generate now, trying again later!");
             // While there are too many fruits, or generation has stopped, the loop keeps
             // rescheduling itself; CancelInvoke in stopGame is what ends it.
-            Invoke("addFruit", (float)fruitTimeRandom.getRandom(false));
+            Invoke("addFruit", fruitTimeRandom.getRandom(false));
         }
     }
 
@@ -337,7 +337,7 @@ public class FruitCollector : MainGameScript
                     Debug.Log("END GAME BAD");
                     canClick = false;
                     DOTween.KillAll(false);
-                    die(0);
+                    die(MainScriptDieType.Dead);
                 }
             }
             // Every click that passes the guard removes the fruit, whether it was ripe or not.
@@ -375,7 +375,7 @@ public class FruitCollector : MainGameScript
         Debug.Log("End game good!");
         canClick = false;
         DOTween.KillAll(false);
-        die(1);
+        die(MainScriptDieType.Victory);
     }
 
     /// <summary>

@@ -262,7 +262,7 @@ public class GemClicker : MainGameScript
 						{
 							Debug.Log("END GAME BAD");
 							canClick = false;
-							die(0);
+							die(MainScriptDieType.Dead);
 						}
 					}
 				}

@@ -249,7 +249,7 @@ public class GemFinder : MainGameScript
             Instantiate(boomEffectPrefab, bomb.transform.position, Quaternion.identity);
             Debug.Log("END GAME BAD");
             canClick = false;
-            die(0);
+            die(MainScriptDieType.Dead);
         }
         else
         {
@@ -287,7 +287,7 @@ public class GemFinder : MainGameScript
         {
             Debug.Log("END GAME GOOD");
             canClick = false;
-            die(1);
+            die(MainScriptDieType.Victory);
             return;
         }
 

@@ -92,6 +92,6 @@ public class GemLevelManager : MainGameScript
     void endGame()
     {
         Debug.Log("end game good!");
-        die(1);
+        die(MainScriptDieType.Victory);
     }
 }

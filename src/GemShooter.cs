@@ -138,7 +138,7 @@ public class GemShooter : MainGameScript
             {
                 Debug.Log("end game bad!");
                 canShoot = false;
-                die(0);
+                die(MainScriptDieType.Dead);
                 return;
             }
             canShoot = true;
@@ -230,7 +230,7 @@ public class GemShooter : MainGameScript
             {
                 Debug.Log("end game bad!");
                 canShoot = false;
-                die(0);
+                die(MainScriptDieType.Dead);
             }
         }
     }

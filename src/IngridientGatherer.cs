@@ -164,7 +164,7 @@ public class IngridientGatherer : MainGameScript
 							CancelInvoke();
 							DOTween.KillAll();
                             Debug.Log("end game good!");
-                            die(1);
+                            die(MainScriptDieType.Victory);
 						}
 
 					}
@@ -178,7 +178,7 @@ public class IngridientGatherer : MainGameScript
 						Debug.Log("END GAME BAD");
 						canClick = false;
 						CancelInvoke();
-                        die(0);
+                        die(MainScriptDieType.Dead);
 
 					}
 				}
@@ -193,7 +193,7 @@ public class IngridientGatherer : MainGameScript
 						Debug.Log("END GAME BAD");
 						canClick = false;
 						CancelInvoke();
-                        die(0);
+                        die(MainScriptDieType.Dead);
                 }
 			}
 

@@ -118,7 +118,7 @@ public class LineDragerLevelManager : MainGameScript
         if (currentLevelIndex >= levels.Length)
         {
             Debug.Log("end game good");
-            die(1);
+            die(MainScriptDieType.Victory);
         }
         else
         {

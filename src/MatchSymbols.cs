@@ -258,7 +258,7 @@ public class MatchSymbols : MainGameScript
             {
                 Debug.Log("END GAME GOOD");
                 canClick = false;
-                die(1);
+                die(MainScriptDieType.Victory);
             }
             else
             {
@@ -285,7 +285,7 @@ public class MatchSymbols : MainGameScript
             {
                 Debug.Log("END GAME BAD");
                 canClick = false;
-                die(0);
+                die(MainScriptDieType.Dead);
             }
             else
             {

@@ -235,7 +235,7 @@ public class NecklaceBuilder : MainGameScript
                 //end game, loose
                 Debug.Log("END GAME BAD");
                 canClick = false;
-                die(0);
+                die(MainScriptDieType.Dead);
             }
         }
     }
@@ -247,7 +247,7 @@ public class NecklaceBuilder : MainGameScript
         {
             Debug.Log("END GAME GOOD");
             canClick = false;
-            die(1);
+            die(MainScriptDieType.Victory);
         }
         else
         {

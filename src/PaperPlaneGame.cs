@@ -76,7 +76,7 @@ public class PaperPlaneGame : MainGameScript
         // A percent of the way from startX to endX; the bar moves from -18.21 at 0% to 0 at 100%,
         // which wins.
         float progress = ((this.plane.transform.position.x - this.startX) * 100) / (this.endX - this.startX);
-        this.progressBar.localPosition = new Vector3((float)-18.21 - (float)-18.21 * (progress / 100f), 0, 0);
+        this.progressBar.localPosition = new Vector3(-18.21f - -18.21f * (progress / 100f), 0, 0);
 
         if (this.progressBar.localPosition.x >= 0)
         {
@@ -85,7 +85,7 @@ public class PaperPlaneGame : MainGameScript
             this.plane.velocity = Vector2.zero;
             Destroy(this.plane);
             Debug.Log("end game good!");
-            die(1);
+            die(MainScriptDieType.Victory);
         }
         else if (aiming && Input.GetMouseButtonDown(0))
         {
@@ -151,7 +151,7 @@ public class PaperPlaneGame : MainGameScript
     private void badEffectDone(ParticleSystemEvent target)
     {
         Debug.Log("END GAME BAD");
-        die(0);
+        die(MainScriptDieType.Dead);
     }
 
     /// <summary>

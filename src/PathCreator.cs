@@ -81,7 +81,7 @@ public class PathCreator : MonoBehaviour {
         {
             // t runs from 0 to 1 in 300 steps, giving 301 points. For example, i = 150 gives
             // (150*100/300)/100 = 0.5.
-            float t = ((float)i * 100f / plotRes) / 100;
+            float t = (i * 100f / plotRes) / 100;
             Vector3 point = pathDraw.PathGetPoint(t);
             // Puts the drawn line at z = -1, off the z = 0 plane the waypoints are dragged on.
             point.z = -1;

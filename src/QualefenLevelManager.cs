@@ -47,13 +47,13 @@ public class QualefenLevelManager : EduUtils.Interface.MainGameScript
     private void level2Done()
     {
         Debug.Log("end game good!");
-        die(1);
+        die(EduUtils.Interface.MainScriptDieType.Victory);
     }
 
     public void EndGameBad()
     {
         Debug.Log("END GAME BAD");
-        die(0);
+        die(EduUtils.Interface.MainScriptDieType.Dead);
     }
 
     private void level1Done()

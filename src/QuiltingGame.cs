@@ -168,7 +168,7 @@ public class QuiltingGame : MainGameScript
                     {
                         Debug.Log("END GAME BAD");
                         canCLick = false;
-                        die(0);
+                        die(MainScriptDieType.Dead);
                     }
                 }
             }
@@ -181,7 +181,7 @@ public class QuiltingGame : MainGameScript
 
         canCLick = false;
         
-        die(1);
+        die(MainScriptDieType.Victory);
     }
 
     private void deselectQuilt()

@@ -178,7 +178,7 @@ public class RecepieGame : MainGameScript
                     Debug.Log("END GAME BAD");
                     canClick = false;
 
-                    die(0);
+                    die(MainScriptDieType.Dead);
                 }
 
             }
@@ -226,7 +226,7 @@ public class RecepieGame : MainGameScript
             Debug.Log("end game good");
             canClick = false;
 
-            die(1);
+            die(MainScriptDieType.Victory);
         }
     }
 

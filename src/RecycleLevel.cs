@@ -105,7 +105,7 @@ public class RecycleLevel : MainGameScript
         // the loss.
         DOTween.KillAll(false);
         canClick = false;
-        base.die(0);
+        base.die(MainScriptDieType.Dead);
     }
 
     private void renderCollected()
@@ -124,7 +124,7 @@ public class RecycleLevel : MainGameScript
                 collected[i] = 0;
             }
 
-            Vector3 scale = new Vector3((float)collected[i] / (float)toCollectPerCan, 1f, 1f);
+            Vector3 scale = new Vector3((float)collected[i] / toCollectPerCan, 1f, 1f);
             if (scale.x > 1)
             {
                 scale.x = 1;

@@ -49,7 +49,7 @@ public class RecycleLevelManager : MainGameScript
         if (currentLevel >= levels.Length)
         {
             Debug.Log("end game good!");
-            die(1);
+            die(MainScriptDieType.Victory);
         }
         else
         {

@@ -176,7 +176,7 @@ public class RollingCheese : MainGameScript {
                     {
                         Debug.Log("END GAME BAD");
                         canClick = false;
-                        die(0);
+                        die(MainScriptDieType.Dead);
                     }
                 }
             }
@@ -193,7 +193,7 @@ public class RollingCheese : MainGameScript {
         {
             Debug.Log("END GAME GOOD");
             canClick = false;
-            die(1);
+            die(MainScriptDieType.Victory);
         }
         else
         {

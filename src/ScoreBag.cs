@@ -31,7 +31,7 @@ public class ScoreBag : MonoBehaviour
 			}
 			// The marker moves in proportion to the score, e.g. 3 of 6 with a range from 0 to 2
 			// puts it at y 1.
-			float goldY = (value * (maxGoldY - minGoldY) / (float)maxValue);
+			float goldY = (value * (maxGoldY - minGoldY) / maxValue);
 			goldY+=minGoldY;
 			Vector3 goldPos = gold.position;
 			goldPos.y = goldY;
