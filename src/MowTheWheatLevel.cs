@@ -120,7 +120,7 @@ public class MowTheWheatLevel : MonoBehaviour
         // wheat.
         if (current._elementType != FarmerGridElement.ElementType.EMPTY)
         {
-            GameObject fxEffect = Instantiate(wheatGatherEffect, current.transform.position, Quaternion.identity);
+            Instantiate(wheatGatherEffect, current.transform.position, Quaternion.identity);
         }
 
         current.elementType = FarmerGridElement.ElementType.EMPTY;

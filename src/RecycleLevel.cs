@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using DG.Tweening;
 using EduUtils.GameUtil;
@@ -81,11 +80,7 @@ public class RecycleLevel : MainGameScript
             currentItems.Add(new List<GameObject>());
             moveTweens.Add(new List<Tweener>());
             //Start spawn routines for each spawn point
-
-            System.Diagnostics.Stopwatch watch = new Stopwatch();
             StartCoroutine(addItem(i));
-
-            watch.Start();
         }
 
         renderCollected();
@@ -156,7 +151,7 @@ public class RecycleLevel : MainGameScript
         Tweener moveTween = item.transform.DOMove(target.position, itemMoveSpeed, false).SetEase(Ease.Linear);
         moveTweens[index].Add(moveTween);
         moveTween.OnComplete(
-            () => { this.itemDone(item, moveTween, index); return; }
+            () => { this.itemDone(item, moveTween, index); }
             );
 
         currentItems[index].Add(item.gameObject);

@@ -162,7 +162,7 @@ public class RollingCheese : MainGameScript {
                         Instantiate(goodEffectPrefab, Vector3.zero, Quaternion.identity);
                         // The bench slides up to y = 7, and benchMoveDone then either ends the
                         // game or resets the pieces for the next round.
-                        benchTransform.DOMoveY(7, benchMoveSpeed).SetEase(Ease.Linear).OnComplete(benchMoveDone); ;
+                        benchTransform.DOMoveY(7, benchMoveSpeed).SetEase(Ease.Linear).OnComplete(benchMoveDone);
                     }
                 }
                 else
