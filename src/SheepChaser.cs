@@ -20,7 +20,7 @@ public class SheepChaser : MonoBehaviour
     /// <summary>
     /// Each flock gets 3 to 5 sheep.
     /// </summary>
-    public Randomizer sheepCount = Randomizer.CreateRandomizer<global::EduUtils.GameUtil.RandomizerRules.SemiRandom>(3,5,false);
+    public Randomizer sheepCount = Randomizer.CreateRandomizer<EduUtils.GameUtil.RandomizerRules.SemiRandom>(3,5,false);
 
     public int whiteSheepCount;
     public int blackSheepCount;

@@ -76,8 +76,8 @@ public class SheepShaver : MainGameScript
         // toCollect clicks fill it.
         proggresbarIncreaseAmmount = 15.47f / toCollect;
 
-        blobCountRandom = Randomizer.CreateRandomizer<global::EduUtils.GameUtil.RandomizerRules.SemiRandom>(blobsToGenerate, false);
-        cloudIntervalRandom = Randomizer.CreateRandomizer<global::EduUtils.GameUtil.RandomizerRules.SemiRandom>(cloudInterval, false);
+        blobCountRandom = Randomizer.CreateRandomizer<EduUtils.GameUtil.RandomizerRules.SemiRandom>(blobsToGenerate, false);
+        cloudIntervalRandom = Randomizer.CreateRandomizer<EduUtils.GameUtil.RandomizerRules.SemiRandom>(cloudInterval, false);
         sheepInterval = initialSheelpInterval;
 
         // Cloud spawning reschedules itself from inside addCloud, so one call starts the loop.
